@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SliderSlideEndAnimatorBehaviour : StateMachineBehaviour {
+    // OnStateEnter is called when a transition starts and the state machine starts to evaluate this state
+    override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
+    }
+}
