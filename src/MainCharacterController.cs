@@ -1,5 +1,5 @@
 using Common.Definitions;
-using Common.Definitions.Common.Definitions;
+using static Common.Definitions.Common.Definitions;
 using TapticPlugin;
 using UnityEngine;
 using Common.Sound;

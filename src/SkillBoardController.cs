@@ -3,7 +3,7 @@ using Scenes.CharaSkill.SkillBoard;
 using UnityEngine;
 using UnityEngine.UI;
 using Common.Definitions;
-using Common.Definitions.Common.Definitions;
+using static Common.Definitions.Common.Definitions;
 
 public class SkillBoardController : MonoBehaviour {
     public List<SkillChip> SkillChips;

@@ -113,7 +113,7 @@ namespace Scenes
             {
                 ProvisionalCamera.gameObject.SetActive(true);
             }
-            await Loading.FadeIn();
+            await Loading.FadeIn(false);
         }
 
         public override async Task OnLoadEnd()
@@ -124,7 +124,7 @@ namespace Scenes
             {
                 ProvisionalCamera.gameObject.SetActive(false);
             }
-            await Loading.FadeOut();
+            await Loading.FadeOut(false);
         }
 
         public override async Task OnFastLoadStart()

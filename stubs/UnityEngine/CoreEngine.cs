@@ -586,7 +586,7 @@ namespace UnityEngine
             Input.Reset();
             Screen.width = 1366; Screen.height = 768;
             PlayerPrefs.Forget();
-            Log.Clear(); Errors.Clear();
+            Log.Clear(); Errors.Clear(); Graphics.Log.Clear(); Gizmos.Log.Clear();
         }
 
         public static void RegisterScene(string name, Action builder) => Engine.s_Registered.Add((name, builder));

@@ -171,6 +171,13 @@ namespace UnityEngine
             return default;
         }
 
+        public T[] GetComponentsInParent<T>()
+        {
+            var list = new List<T>();
+            for (var t = m_Transform; t != null; t = t.m_Parent) list.AddRange(t.m_GameObject.GetComponents<T>());
+            return list.ToArray();
+        }
+
         /// <summary>Calls the named method on every MonoBehaviour of this active object.</summary>
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
@@ -206,6 +213,7 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
+        public T[] GetComponentsInParent<T>() => m_GameObject.GetComponentsInParent<T>();
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
             m_GameObject.SendMessage(methodName, value, options);
 

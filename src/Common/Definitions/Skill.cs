@@ -1,5 +1,7 @@
+using System;
 using Core.Binding;
 using Core.Repeater;
+using UnityEngine;
 
 namespace Common.Definitions
 {
@@ -32,4 +34,28 @@ namespace Common.Definitions
         Active, // 使用済み
     }
     #endregion
+}
+
+namespace Common.Definitions.Common
+{
+    public class Definitions
+    {
+        /// <summary>
+        /// スキル: the animator trigger (Name), its sound, its chip and detail art and its reload time.
+        /// </summary>
+        [Serializable]
+        public class Skill
+        {
+            public string Name;
+            public AudioClip SE;
+            public Sprite skillChipSprite;
+            public Sprite skillInActiveChipSprite;
+            public Sprite DetailSprite;
+            public Sprite RangeSprite;
+            public Sprite TargetSprite;
+            public float reloadTime = 3f;
+            /// <summary>The status a new save gives the skill.</summary>
+            public SkillStatus InitialStatus = SkillStatus.Active;
+        }
+    }
 }

@@ -8,7 +8,6 @@ using Common.Sound;
 using Core;
 using Core.Behaviour;
 using Scenes.Battle.Character;
-using Scenes.Game.Battle.Tutorial;
 using Scenes.Menu;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,8 +1,4 @@
-using Core.Definitions;
-using Core.Extensions;
 using UnityEngine;
-using Assets.Pages.Game.Source.Scenes.Battle.Background;
-using Assets.Pages.Game.Source.Exceptions;
 
 namespace Scenes.Battle
 {

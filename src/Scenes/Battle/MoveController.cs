@@ -54,7 +54,7 @@ namespace Scenes.Battle
         {
             var tapEndPos = Input.touchCount > 0 ? (Vector3)Input.touches[moveFingerID].position : Input.mousePosition;
             // The offset of 90 turns the screen angle into the character's facing angle.
-            float angle = -PositionCalc.GetTwoPointAngle(tapStartPosLeft, tapEndPos) - 90;
+            float angle = -PositionCalc.GetTwoPointAngle(tapStartPosLeft, (Vector2)tapEndPos) - 90;
             // Drag distance is divided by 200 to give the walk speed.
             float speed1 = PositionCalc.GetSpeedFromTwoPointDistance(tapStartPosLeft, tapEndPos) / 200f;
             BattleController.Instance.TargetCharacter.SetDirection(angle);

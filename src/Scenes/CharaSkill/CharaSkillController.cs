@@ -31,7 +31,7 @@ namespace Scenes.CharaSkill
 
 
         [System.NonSerialized] public int SelectedQuestNumber;
-        [System.NonSerialized] public Quest SelectedQuest;
+        [System.NonSerialized] public Common.Definitions.Quest SelectedQuest;
 
         /// <summary>
         /// Instance is assigned in the constructor, so it is available before Awake.
@@ -59,7 +59,7 @@ namespace Scenes.CharaSkill
 
             SelectedQuestNumber = state.Data.GetInt("QuestNumber", 0);
             // SelectedQuest is null if no quest was passed.
-            SelectedQuest = state.Data.Get<Quest>("Quest", null);
+            SelectedQuest = state.Data.Get<Common.Definitions.Quest>("Quest", null);
         }
 
         private void Start()

@@ -2,7 +2,6 @@ using Common.Definitions;
 using Common.Sound;
 using Core;
 using Core.Behaviour;
-using Cysharp.Threading.Tasks;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.SceneManagement;

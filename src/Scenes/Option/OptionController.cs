@@ -5,7 +5,6 @@ using Core;
 using Core.Behaviour;
 using System.Threading.Tasks;
 using UnityEngine;
-using UnityEngine.Animations;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 

@@ -23,7 +23,7 @@ namespace Scenes.QuestJunbi
         public int SelectedQuestNumber;
         /// <summary>クエスト</summary>
         [System.NonSerialized]
-        public Quest SelectedQuest;
+        public Common.Definitions.Quest SelectedQuest;
 
         public Help.HelpController HelpController;
         #endregion
@@ -52,7 +52,7 @@ namespace Scenes.QuestJunbi
             // クエスト番号を状態から取得
             var questNumber = state.Data.GetInt("QuestNumber", 0);
             // Both values fall back to 0 and null when the scene data has no such key.
-            var selectedQuest = state.Data.Get<Quest>("Quest", null);
+            var selectedQuest = state.Data.Get<Common.Definitions.Quest>("Quest", null);
 
             this.SelectedQuestNumber = questNumber;
             this.SelectedQuest = selectedQuest;

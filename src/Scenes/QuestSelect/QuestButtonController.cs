@@ -40,7 +40,7 @@ namespace Scenes.QuestSelect
                 return animator;
             }
         }
-        public Quest Quest;
+        public Common.Definitions.Quest Quest;
         public bool Active;
         public bool Hide;
         public int ItemNum;
@@ -56,7 +56,7 @@ namespace Scenes.QuestSelect
         /// <param name="isClearThisQuest"></param>
         /// <param name="isActive"></param>
         /// <param name="isHiddenQuest"></param>
-        public void SetQuest(QuestListController questListController, Quest quest, int itemNum,
+        public void SetQuest(QuestListController questListController, Common.Definitions.Quest quest, int itemNum,
             bool isClearThisQuest = false, bool isActive = false, bool isHiddenQuest = false)
         {
             // The list reference is stored for later use by this button.

@@ -41,12 +41,12 @@ namespace Scenes.QuestSelect
         
             for (int i = 0; i < Definitions.Instance.QuestList.Count; i++)
             {
-                Quest quest = Definitions.Instance.QuestList[i];
+                Common.Definitions.Quest quest = Definitions.Instance.QuestList[i];
                 QuestButtonController item = Instantiate(QuestButtonPrefab, Contents).GetComponent<QuestButtonController>();
-                // A quest with no stored status is treated as Default, meaning not cleared.
+                // A quest with no stored status is treated as Unchallenged, meaning not cleared.
                 var status = Definitions.Instance.QuestStatus.ContainsKey(quest)
                     ? Definitions.Instance.QuestStatus[quest]
-                    : QuestStatus.Default;
+                    : QuestStatus.Unchallenged;
                 // Only the first button starts active; the caller later selects the real quest.
                 var isActive = i == 0;
                 var isClearThisQuest = status == QuestStatus.Clear;

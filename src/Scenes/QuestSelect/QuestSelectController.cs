@@ -19,7 +19,7 @@ namespace Scenes.QuestSelect
 		public QuestListController QuestListController;
 
 		//選ばれたクエスト
-		public Quest SelectedQuest => Definitions.Instance.QuestList[SelectedQuestNumber];
+		public Common.Definitions.Quest SelectedQuest => Definitions.Instance.QuestList[SelectedQuestNumber];
 
 		public static QuestSelectController Instance;
 		public Button JutyuButton;

@@ -1,4 +1,3 @@
-using Core.AssetLoader;
 using Scenes.Battle;
 using UnityEngine;
 

@@ -1,11 +1,8 @@
 using Common;
 using Common.Definitions;
-using Common.Effect;
-using Common.File;
 using Common.Sound;
 using Core;
 using Core.Behaviour;
-using Cysharp.Threading.Tasks;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

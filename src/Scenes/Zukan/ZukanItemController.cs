@@ -1,6 +1,5 @@
 using Common;
 using Common.Definitions;
-using Common.File;
 using Common.Sound;
 using Core;
 using Core.Behaviour;

@@ -7,9 +7,9 @@ namespace ProgrammableTimeline.Operator.Animator {
     /// <summary>
     /// Sets one animator parameter and then waits like its base clip for WaitState on Layer.
     /// </summary>
-    [System.Serializable]
+    [global::System.Serializable]
     public class AnimatorParameterClip : AnimatorWaitClip {
-        [System.Serializable]
+        [global::System.Serializable]
         public enum ParameterType {
             Float,
             Integer,

@@ -9,7 +9,7 @@ namespace ProgrammableTimeline.Operator.Animator {
     /// <summary>
     /// Pauses the director until the target's Animator reaches WaitState on Layer, then resumes it.
     /// </summary>
-    [System.Serializable]
+    [global::System.Serializable]
     public class AnimatorWaitClip : OperatorClip {
         public string WaitState = "Idle";
 

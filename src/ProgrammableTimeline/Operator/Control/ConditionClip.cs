@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.Timeline;
 using ProgrammableTimeline.Attribute;
 using ProgrammableTimeline.Core.Clip;
-using ProgrammableTimeline.Core.Block;
 using ProgrammableTimeline.Core.Parameter;
 
 namespace ProgrammableTimeline.Operator.Control

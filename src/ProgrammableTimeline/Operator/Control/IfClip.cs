@@ -4,7 +4,6 @@ using UnityEngine.Timeline;
 using ProgrammableTimeline.Attribute;
 using ProgrammableTimeline.Core.Clip;
 using ProgrammableTimeline.Core.Parameter;
-using ProgrammableTimeline.Core.Block;
 
 namespace ProgrammableTimeline.Operator.Control
 {

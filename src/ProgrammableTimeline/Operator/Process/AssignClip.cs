@@ -9,7 +9,7 @@ namespace ProgrammableTimeline.Operator.Process {
     /// Copies a value into a declared variable when its clip starts; the source is either a literal
     /// or another variable prefixed with "$".
     /// </summary>
-    [System.Serializable]
+    [global::System.Serializable]
     public class AssignClip : OperatorClip {
         [Variable] public string Dst;
 

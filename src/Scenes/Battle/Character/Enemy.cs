@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Scenes.Battle.Character.AI;
-using Scenes.Battle.Character.Attacks;
 using Common.Definitions;
 using UnityEngine;
 using UniRx;
@@ -9,7 +8,7 @@ using UniRx.Triggers;
 using Common.Sound;
 using Battle;
 using Battle.Character.AI;
-using Boo.Lang;
+using System.Collections.Generic;
 namespace Scenes.Battle.Character
 {
     /// <summary>

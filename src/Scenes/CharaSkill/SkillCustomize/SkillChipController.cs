@@ -1,7 +1,6 @@
 using Common.Definitions;
 using Common.Sound;
 using Core.Behaviour;
-using Core.UI;
 using TapticPlugin;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,9 +1,7 @@
 using Common;
 using Common.Definitions;
-using Common.File;
 using Common.Sound;
 using Core;
-using Cysharp.Threading.Tasks;
 using ProgrammableTimeline.Core.Extensions;
 using Scenes.Battle;
 using Scenes.QuestSelect;
@@ -11,10 +9,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.Playables;
 using UnityEngine.UI;
-using static Cysharp.Threading.Tasks.UniTask;
 
 namespace Scenes.Quest.Clear
 {
