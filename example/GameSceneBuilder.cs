@@ -25,6 +25,14 @@ using static Example.Build;
 
 namespace Example
 {
+    /// <summary>Stands in for the menu panel's slide animation: on screen while open, off screen while closed.</summary>
+    public class Slide : MonoBehaviour
+    {
+        public Vector3 Shown, Hidden;
+        void Open() => transform.position = Shown;
+        void Closed() => transform.position = Hidden;
+    }
+
     public static class GameSceneBuilder
     {
         public static void Build()
@@ -127,8 +135,12 @@ namespace Example
             var controller = new AnimatorController();
             controller.Trigger("Open").Trigger("Close");
             controller.DefaultState = "Closed";
-            controller.State("Closed", 0.3f, false);
-            controller.State("Open", 0.3f, false).Behaviours.Add(Behaviour<SliderSlideEndAnimatorBehaviour>());
+            controller.State("Closed", 0.3f, false).Events.Add("Closed");
+            var open = controller.State("Open", 0.3f, false);
+            open.Behaviours.Add(Behaviour<SliderSlideEndAnimatorBehaviour>());
+            open.Events.Add("Open");
+            var slide = panel.gameObject.AddComponent<Slide>();
+            (slide.Shown, slide.Hidden) = (panel.position, panel.position + new Vector3(2000, 0, 0));
             controller.AnyState("Open").If("Open");
             controller.AnyState("Closed").If("Close");
             menu.MenuAnimator = panel.gameObject.AddComponent<Animator>();

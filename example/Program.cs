@@ -48,7 +48,8 @@ namespace Example
             {
                 var game = Scenes.GameScene.Instance;
                 return game == null || game.Loading.gameObject.activeSelf || game.SimpleLoading.activeSelf
-                    || GameManager.CurrentState == null || !GameManager.CurrentState.Scene.isLoaded;
+                    || GameManager.CurrentState == null || !GameManager.CurrentState.Scene.isLoaded
+                    || GameManager.CurrentState.Scene.GetRootGameObjects().Any(root => !root.activeSelf);
             }
         }
 
@@ -62,7 +63,8 @@ namespace Example
         public static GameObject Find(string name) =>
             UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).LastOrDefault(g => g.name == name);
 
-        static bool Visible(Component c) => c.GetComponentsInParent<CanvasGroup>().All(g => g.alpha > 0);
+        static bool Visible(Component c) =>
+            c.GetComponentsInParent<CanvasGroup>().All(g => g.alpha > 0) && new Rect(0, 0, UnityEngine.Screen.width, UnityEngine.Screen.height).Contains(c.transform.position);
 
         /// <summary>Clicks the named button, as a tap on it would.</summary>
         public static bool Click(string name)

@@ -21,6 +21,7 @@ namespace Tests
         public static void Start(string scene, bool keepSave = false)
         {
             if (!keepSave && Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
+            Host.PersistentDataPath = DataPath; // before SaveManager reads it
             SaveManager.Data = null;
             typeof(GameManager).GetProperty("NextState", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
                 .SetValue(null, null);

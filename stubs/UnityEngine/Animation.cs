@@ -119,7 +119,15 @@ namespace UnityEngine
             set { m_Controller = value; Rebind(); }
         }
 
-        internal override void EngineEnable() { base.EngineEnable(); Rebind(); }
+        // Coming on again restarts from the default state but keeps the parameters, also those set while it was off
+        // (a scene's controllers set them during its load, while the scene's roots are inactive).
+        internal override void EngineEnable()
+        {
+            base.EngineEnable();
+            var kept = m_Values;
+            Rebind();
+            foreach (var p in kept) m_Values[p.Key] = p.Value;
+        }
 
         void Rebind()
         {

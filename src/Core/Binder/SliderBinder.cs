@@ -87,7 +87,9 @@ namespace Core.Binder
             if (Dirty == false)
                 return Task.CompletedTask;
             // Min and max are applied before value, so the value is clamped to the new range
-            // rather than the old one.
+            // rather than the old one. The value is read first: a range clamping the slider's old
+            // value raises onValueChanged, which would write that over the bound value.
+            var value = DataBinding.GetValue<float>(_value, this.gameObject);
             if (string.IsNullOrEmpty(_minValue) == false)
             {
                 Slider.minValue = DataBinding.GetValue<float>(_minValue, this.gameObject);
@@ -100,7 +102,7 @@ namespace Core.Binder
             {
                 // Unity raises onValueChanged when this assignment changes the value, so the
                 // listener in Awake writes it back to the data.
-                Slider.value = DataBinding.GetValue<float>(_value, this.gameObject);
+                Slider.value = value;
             }
             // Cleared only after all reads, unlike ValueBinder.
             Dirty = false;
