@@ -27,7 +27,7 @@ namespace Example
 {
     public static class BattleScene
     {
-        public static readonly string[] Skills = { "Spin", "Dash", "Thunder", "Freeze" };
+        static readonly string[] Skills = { "Spin", "Dash", "Thunder", "Freeze" };
 
         public static void Build()
         {
@@ -59,13 +59,13 @@ namespace Example
             var canvas = FullScreen("BattleCanvas", root);
             battle.MoveController = BuildMoveController(canvas);
             battle.TokeiAnimator = BuildClock(canvas);
-            battle.EnemyCountItemsTransform = Ui("EnemyCountItems", canvas, 150, 700, 260, 120);
+            battle.EnemyCountItemsTransform = Ui("EnemyCountItems", canvas, 150, 710, 260, 60);
             battle.EnemyCountPrefab = Prefab(() =>
             {
-                var item = Ui<EnemyCountItemController>("EnemyCountItem", null, 150, 700, 260, 60);
-                item.Thumbnail = Image("Thumbnail", item.transform, 60, 700, 50, 50);
-                item.CatchCount = Number("CatchCount", item.transform, 150, 700);
-                item.NormCatchCount = Number("NormCatchCount", item.transform, 230, 700);
+                var item = Ui<EnemyCountItemController>("EnemyCountItem", null, 0, 0, 260, 60);
+                item.Thumbnail = Image("Thumbnail", item.transform, -90, 0, 50, 50);
+                item.CatchCount = Number("CatchCount", item.transform, 0, 0);
+                item.NormCatchCount = Number("NormCatchCount", item.transform, 80, 0);
                 return item.gameObject;
             });
             battle.SkillPanelController = BuildSkillPanel(canvas);
@@ -193,8 +193,8 @@ namespace Example
             var menu = rect.gameObject.AddComponent<QuestMenuController>();
             Image("QuestMenuBack", rect, 683, 384, 1366, 768, "QuestMenuBack", true);
             Button("QuestMenuCloseButton", rect, 1000, 600, 80, 80, menu.onTapBatuButton);
-            Button("BackToMyRoomButton", rect, 683, 440, 400, 90, menu.onTapMyRoomBackButton);
-            Button("BackToQuestSelectButton", rect, 683, 320, 400, 90, menu.onTapChoiceBackButton);
+            Button("QuestMenuMyRoomButton", rect, 683, 440, 400, 90, menu.onTapMyRoomBackButton);
+            Button("QuestMenuQuestSelectButton", rect, 683, 320, 400, 90, menu.onTapChoiceBackButton);
             return rect;
         }
 
@@ -225,11 +225,11 @@ namespace Example
             clear.EnemyList = Ui("EnemyList", rect, 500, 450, 500, 300);
             clear.EnemyItemPrefab = Prefab(() =>
             {
-                var item = Ui<EnemyItem>("EnemyItem", null, 500, 500, 500, 60);
-                item.EnemyIcon = Image("EnemyIcon", item.transform, 300, 500, 50, 50);
-                item.CatchCount = Number("ClearCatchCount", item.transform, 420, 500);
-                item.NormCount = Number("ClearNormCount", item.transform, 520, 500);
-                item.PointText = Number("PointText", item.transform, 650, 500);
+                var item = Ui<EnemyItem>("EnemyItem", null, 0, 0, 500, 60);
+                item.EnemyIcon = Image("EnemyIcon", item.transform, -200, 0, 50, 50);
+                item.CatchCount = Number("ClearCatchCount", item.transform, -80, 0);
+                item.NormCount = Number("ClearNormCount", item.transform, 20, 0);
+                item.PointText = Number("PointText", item.transform, 150, 0);
                 return item.gameObject;
             });
             clear.EnemyTotal = Number("EnemyTotal", rect, 650, 300);
@@ -237,9 +237,9 @@ namespace Example
             clear.ClearRewards = Ui("ClearRewards", rect, 1000, 450, 300, 300);
             clear.ClearRewardsPrefab = Prefab(() =>
             {
-                var item = Ui<RewardItemController>("ClearRewardItem", null, 1000, 500, 300, 60);
-                item.ItemNameImage = Image("RewardName", item.transform, 950, 500, 150, 50);
-                item.Count = Number("RewardCount", item.transform, 1100, 500);
+                var item = Ui<RewardItemController>("ClearRewardItem", null, 0, 0, 300, 60);
+                item.ItemNameImage = Image("RewardName", item.transform, -50, 0, 150, 50);
+                item.Count = Number("RewardCount", item.transform, 100, 0);
                 return item.gameObject;
             });
             clear.DropItem = Ui("DropItem", rect, 1000, 200, 300, 100);

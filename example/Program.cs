@@ -72,7 +72,14 @@ namespace Example
             var target = Find(name);
             var handler = target == null ? null : target.GetComponent<IPointerClickHandler>();
             if (handler == null) return false;
-            handler.OnPointerClick(new PointerEventData(EventSystem.current) { position = target.transform.position });
+            try
+            {
+                handler.OnPointerClick(new PointerEventData(EventSystem.current) { position = target.transform.position });
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
             return true;
         }
 
@@ -81,10 +88,18 @@ namespace Example
         {
             var scene = GameManager.CurrentState?.Name ?? UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
             var bgm = SoundManagerMusic();
-            var buttons = UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.interactable && Visible(b)).Select(b => b.name).Distinct();
+            var buttons = UnityEngine.Object.FindObjectsOfType<Button>()
+                .Where(b => b.interactable && Visible(b) && b.GetComponent<Graphic>().raycastTarget).Select(b => b.name).Distinct();
             var texts = UnityEngine.Object.FindObjectsOfType<Text>().Where(t => !string.IsNullOrEmpty(t.text) && Visible(t))
                 .Select(t => $"{t.name}={t.text}");
-            return $"scene: {scene}\nmusic: {bgm}\nbuttons: {string.Join(", ", buttons)}\nshown: {string.Join(", ", texts)}";
+            var text = $"scene: {scene}\nmusic: {bgm}\nbuttons: {string.Join(", ", buttons)}\nshown: {string.Join(", ", texts)}";
+            var player = UnityEngine.Object.FindObjectOfType<MainCharacterController>();
+            if (player == null) return text;
+            // On the field: where the creatures are from the player, as (right, up) on the screen; the camera looks
+            // down the field's -z, so screen right is -x and screen up is -z.
+            var creatures = UnityEngine.Object.FindObjectsOfType<Scenes.Battle.Character.Enemy>()
+                .Select(e => $"{e.EnemyData?.Name} ({player.transform.position.x - e.transform.position.x:F1}, {player.transform.position.z - e.transform.position.z:F1})");
+            return text + $"\ncreatures: {string.Join(", ", creatures)}";
         }
 
         static string SoundManagerMusic()
@@ -144,7 +159,7 @@ namespace Example
                     Settle();
                     break;
                 case "wait":
-                    Host.Step(argument == null ? 60 : int.Parse(argument));
+                    Settle(argument == null ? 60 : int.Parse(argument));
                     break;
                 default:
                     output.WriteLine($"unknown command '{command}' (click, press, drag, drop, release, key, wait, quit)");

@@ -56,7 +56,8 @@ namespace Tests
             Host.Step();
         }
 
-        static void Ends(BattleController battle) => Assert.True(World.Until(() => !battle.TargetCharacter.getIsAttack(), 300));
+        /// <summary>Waits for the attack and its end to be over.</summary>
+        static void Ends(BattleController battle) => Assert.True(World.Until(() => In(battle, "Idle"), 300));
 
         [Fact]
         public void TheQuestStartsWithItsCreaturesCountRowsClockAndMusic()
@@ -79,6 +80,8 @@ namespace Tests
             var battle = StartBattle();
             var player = battle.TargetCharacter.transform;
             var indicator = battle.MoveController.Indicator;
+            var camera = battle.MainCameraController.transform;
+            var behind = camera.position - player.position;
             Host.SetMouse(new Vector2(300, 300), true);
             Host.Step(20);
             Assert.Equal((new Vector3(300, 300, 0), 1f), (indicator.transform.position, indicator.Indicator.alpha));
@@ -92,6 +95,7 @@ namespace Tests
             Assert.True(player.position.z < -0.9f && Mathf.Abs(player.position.x) < 0.01f, player.position.ToString());
             Assert.True(Vector3.Distance(player.forward, new Vector3(0, 0, -1)) < 0.01f && In(battle, "Walk"));
             Assert.True(indicator.Trigger.transform.localPosition.y > 0);
+            Assert.True(Vector3.Distance(behind, camera.position - player.position) < 0.01f, "the camera follows");
             Host.SetMouse(new Vector2(300, 400), false);
             Host.Step(20);
             var stopped = player.position;
@@ -110,8 +114,14 @@ namespace Tests
             Assert.True(player.getIsAttack() && player.Sword.activeSelf && In(battle, "Attack1") && Playing("Attack"));
             Swipe(1000, 300);
             Swipe(1000, 300);
-            Assert.True(World.Until(() => In(battle, "Attack2"), 60));
-            Ends(battle);
+            // Two taps during the first swing queue one follow-up swing, not two.
+            var swings = new System.Collections.Generic.HashSet<string>();
+            Assert.True(World.Until(() =>
+            {
+                swings.UnionWith(new[] { "Attack2", "Attack3" }.Where(s => In(battle, s)));
+                return !player.getIsAttack();
+            }, 300));
+            Assert.Equal(new[] { "Attack2" }, swings);
             Assert.False(player.Sword.activeSelf);
             Assert.True(In(battle, "AttackEnd") || In(battle, "Idle"));
             World.NoErrors();
@@ -156,6 +166,10 @@ namespace Tests
             Assert.Equal(State.Escape, creature.GetComponent<DefaultAI>().State);
             Host.Step(90);
             Assert.True(Vector3.Distance(creature.transform.position, player.position) > 3.5f);
+            // The field loops around the player: one that strays past half its size comes back on the other side.
+            creatures[1].transform.position = player.position + new Vector3(25, 0, 0);
+            Host.Step();
+            Assert.InRange(creatures[1].transform.position.x - player.position.x, -15.2f, -14.8f);
             World.NoErrors();
         }
 
@@ -228,6 +242,17 @@ namespace Tests
             }
             Assert.True(World.Until(() => Music() == "Result", 120));
             Assert.False(battle.QuestClear.gameObject.activeSelf);
+            // A late catch (by the Return key) no longer clears the quest.
+            foreach (var creature in Creatures(battle).Take(2))
+            {
+                creature.transform.position = battle.TargetCharacter.transform.position + battle.TargetCharacter.transform.forward * 1.2f;
+                Host.SetKey(KeyCode.Return, true);
+                Host.Step();
+                Host.SetKey(KeyCode.Return, false);
+                Ends(battle);
+            }
+            Assert.Equal("2", Shown("CatchCount"));
+            Assert.False(battle.QuestClear.gameObject.activeSelf);
             Assert.False(Definitions.Instance.QuestStatus.ContainsKey(Definitions.Instance.QuestList[0]));
             World.Click("FailedScreen");
             Assert.True(World.Until(() => GameManager.CurrentState.Name == "QuestSelect" && !Player.Busy));
@@ -235,8 +260,8 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("BackToMyRoomButton", "Top")]
-        [InlineData("BackToQuestSelectButton", "QuestSelect")]
+        [InlineData("QuestMenuMyRoomButton", "Top")]
+        [InlineData("QuestMenuQuestSelectButton", "QuestSelect")]
         public void ThePauseMenuStopsAndResumesTheClockAndLeaves(string button, string scene)
         {
             var battle = StartBattle();

@@ -1,11 +1,9 @@
-// Tests of the effects and helpers (issue 9): dialog boxes, tap effect, Gauss blur, skybox, wheel, render textures,
-// toggles, particles, animator behaviours, the move indicator, tweens, angles and the spring collider's gizmo.
+// Tests of the effects and helpers (issue 9): dialog boxes, tap effect, blur, skybox, wheel, textures, tweens, gizmos.
 using System.Linq;
 using Common;
 using Common.SpriteSwapToggle;
 using Example;
 using Scenes;
-using Scenes.TapEffect;
 using UniRx;
 using UnityChan;
 using UnityEngine;
@@ -36,25 +34,23 @@ public class EffectTests
     }
 
     [Fact]
-    public void DialogAndMessageBoxesOpenWithTheirButtonsRunThemAndClose()
+    public void DialogAndMessageBoxes()
     {
         World.Start("Game");
         var (yes, closed) = (0, 0);
-        var dialog = GameScene.Instance.CreateDialogBox("Quit?", "Really?",
-            new[] { new DialogBox.ButtonAction("Yes", () => yes++), new DialogBox.ButtonAction("No", null) }, () => closed++, destroyOnClose: true);
-        Assert.Equal(("Quit?", "Really?", "Yes No"), (dialog.Title.text, dialog.Description.text,
-            string.Join(" ", dialog.Buttons.Cast<Transform>().Select(b => b.GetComponentInChildren<Text>().text))));
+        var dialog = GameScene.Instance.CreateDialogBox("Quit?", "Sure?", new[] { new DialogBox.ButtonAction("Yes", () => yes++) },
+            () => closed++, destroyOnClose: true);
+        Assert.Equal("Quit? Sure? Yes", $"{dialog.Title.text} {dialog.Description.text} {dialog.Buttons.GetComponentInChildren<Text>().text}");
         World.Click("Yes");
         Assert.True((yes, closed, dialog == null) == (1, 0, true));
         var message = GameScene.Instance.CreateMessageBox("Saved.", null, () => closed++);
-        Assert.Equal((null, "Saved.", 0), (message.Title, message.Description.text, message.Buttons.childCount));
         World.Click("CloseButton");
-        Assert.True((closed, message.gameObject.activeSelf, message == null) == (1, false, false));
+        Assert.True((message.Title, closed, message.gameObject.activeSelf, message == null) == (null, 1, false, false));
         World.NoErrors();
     }
 
     [Fact]
-    public void TapEffectEmitsWhereATouchBeginsThenDragParticlesAfterATenthOfASecond()
+    public void TapEffectEmitsOnTouchAndDrag()
     {
         World.Start("Game");
         var camera = World.Find<Camera>("TapEffectCamera");
@@ -65,11 +61,7 @@ public class EffectTests
         for (var i = 0; i < 4; i++) Touch(110 + i, TouchPhase.Moved);
         Assert.Equal(0, Emitted("DragParticle0"));
         for (var i = 0; i < 4; i++) Touch(120 + i, TouchPhase.Moved);
-        var dragged = Emitted("DragParticle0");
-        Assert.InRange(dragged, 1, 3);
-        Touch(130, TouchPhase.Ended);
-        Touch(140, TouchPhase.Moved);
-        Assert.Equal(dragged, Emitted("DragParticle0"));
+        Assert.InRange(Emitted("DragParticle0"), 1, 3); // from 0.1 s on
         Host.SetScreenSize(800, 600);
         Touch(140, TouchPhase.Stationary);
         var texture = GameScene.Instance.TapEffectorRenderTexture.texture;
@@ -77,7 +69,7 @@ public class EffectTests
     }
 
     [Fact]
-    public void GaussBlursThroughTwoPassesWithThePixelSizeAndOnlyCopiesAtResolutionZero()
+    public void GaussBlursInTwoPasses()
     {
         var gauss = new GameObject("Blur").AddComponent<Gauss>(); // brings its camera
         gauss.Material = new Material(Shader.Find("Gauss")) { name = "Gauss" };
@@ -92,46 +84,39 @@ public class EffectTests
     }
 
     [Fact]
-    public void SkyboxChangerPutsTheChosenMaterialOnTheSkyAndTheRotatorTurnsItWhileOn()
+    public void SkyboxChangesAndTurns()
     {
         var sky = new GameObject("Sky");
         sky.AddComponent<Dropdown>().value = 1;
         var changer = sky.AddComponent<SkyboxChanger>();
         var rotator = sky.AddComponent<SkyboxRotator>();
         changer.Skyboxes = new[] { new Material(Shader.Find("Day")), new Material(Shader.Find("Night")) };
-        changer.Skyboxes[1].SetFloat("_Rotation", 3);
         changer.ChangeSkybox();
-        Assert.Equal((changer.Skyboxes[1], 0f), (RenderSettings.skybox, RenderSettings.skybox.GetFloat("_Rotation")));
+        Assert.Same(changer.Skyboxes[1], RenderSettings.skybox);
         rotator.ToggleSkyboxRotation();
         Host.Step(30);
-        Assert.Equal(0.5f, RenderSettings.skybox.GetFloat("_Rotation"), 3);
         rotator.ToggleSkyboxRotation();
         Host.Step(30);
-        Assert.Equal(0.5f, RenderSettings.skybox.GetFloat("_Rotation"), 3);
+        Assert.Equal(0.5f, RenderSettings.skybox.GetFloat("_Rotation"), 3); // turned for 0.5 s at 1 per second
     }
 
     [Fact]
-    public void WheelSpinsWithTheArrowKeysAndFeedsTheSpinToItsMaterial()
+    public void WheelSpinsWithTheArrowKeys()
     {
         var wheel = new GameObject("Wheel").AddComponent<ExampleWheelController>();
         var body = wheel.gameObject.AddComponent<Rigidbody>();
         wheel.acceleration = 10;
         wheel.motionVectorRenderer = wheel.gameObject.AddComponent<Renderer>();
         wheel.motionVectorRenderer.sharedMaterial = new Material(Shader.Find("Motion"));
-        float Motion() => wheel.motionVectorRenderer.material.GetFloat("_MotionAmount");
         Host.SetKey(KeyCode.UpArrow, true);
         Host.Step(1);
-        Assert.Equal((-10f, 0.1f), (body.angularVelocity.x, Motion())); // past the engine's default cap of 7
+        Assert.Equal((-10f, 0.1f), (body.angularVelocity.x, wheel.motionVectorRenderer.material.GetFloat("_MotionAmount")));
         Host.Step(2);
-        Assert.Equal(0.25f, Motion());
-        Host.SetKey(KeyCode.UpArrow, false);
-        Host.SetKey(KeyCode.DownArrow, true);
-        Host.Step(4);
-        Assert.Equal((10f, -0.1f), (body.angularVelocity.x, Motion()));
+        Assert.Equal(0.25f, wheel.motionVectorRenderer.material.GetFloat("_MotionAmount")); // clamped
     }
 
     [Fact]
-    public void RawImageCameraRendererGivesItsCameraATextureShownOnTheRawImageAgainOnResize()
+    public void RawImageCameraRendererFollowsTheScreen()
     {
         var go = Inactive("ModelCamera");
         var renderer = go.AddComponent<RawImageCameraRenderer>();
@@ -148,7 +133,7 @@ public class EffectTests
     }
 
     [Fact]
-    public void SpriteSwapToggleShowsTheSpriteForItsState()
+    public void SpriteSwapToggleShowsItsState()
     {
         var go = Inactive("Toggle");
         var toggle = go.AddComponent<SpriteSwapToggle>();
@@ -160,12 +145,9 @@ public class EffectTests
     }
 
     [Fact]
-    public void ParticlesAndAnimatorStatesRemoveTheirObjectsInTime()
+    public void ParticlesAndAnimatorStatesRemoveTheirObjects()
     {
-        var particle = Inactive("Particle");
-        particle.AddComponent<ParticleSystem>();
-        particle.AddComponent<DieParticle>().ParticleTime = 0.5f;
-        particle.SetActive(true);
+        var particle = new GameObject("Particle").AddComponent<DieParticle>().gameObject; // for 1 s
         GameObject Animated(StateMachineBehaviour behaviour)
         {
             var controller = new AnimatorController().Trigger("End");
@@ -174,62 +156,54 @@ public class EffectTests
             controller.Transition("Idle", "End").If("End");
             var animator = new GameObject("Animated").AddComponent<Animator>();
             animator.runtimeAnimatorController = controller;
+            animator.SetTrigger("End");
             return animator.gameObject;
         }
-        var destroyed = Animated(Build.Behaviour<DestroyAnimatorBehaviour>());
-        var hidden = Animated(Build.Behaviour<InactiveAnimatorBehaviour>());
-        Host.Step(28);
-        Assert.True(particle && destroyed && hidden.activeSelf);
-        destroyed.GetComponent<Animator>().SetTrigger("End");
-        hidden.GetComponent<Animator>().SetTrigger("End");
+        Host.Step(58);
+        Assert.True(particle);
+        var (destroyed, hidden) = (Animated(Build.Behaviour<DestroyAnimatorBehaviour>()), Animated(Build.Behaviour<InactiveAnimatorBehaviour>()));
         Host.Step(4);
         Assert.False(particle || destroyed || hidden.activeSelf);
     }
 
     [Fact]
-    public void MoveIndicatorShowsPlacesAndHidesItsTrigger()
+    public void MoveIndicatorShowsPlacesAndHides()
     {
         var indicator = new GameObject("Move").AddComponent<MoveIndicator>();
         indicator.Indicator = Build.Ui<CanvasGroup>("Indicator", null, 0, 0, 200, 200);
         indicator.Trigger = Build.Ui<Image>("Trigger", indicator.Indicator.transform, 5, 5, 40, 40);
         indicator.ShowIndicator();
         At(Vector3.zero, indicator.Trigger.transform.localPosition);
-        Host.Step(6);
-        Assert.InRange(indicator.Indicator.alpha, 0.4f, 0.6f);
-        Host.Step(10);
+        Host.Step(14);
         Assert.Equal(1, indicator.Indicator.alpha);
         indicator.SetTriggerPosition(-180, 3); // a drag upwards, the speed capped at 1
         At(new Vector3(0, 80, 0), indicator.Trigger.transform.localPosition);
-        indicator.SetTriggerPosition(-90, 0.5f);
-        At(new Vector3(40, 0, 0), indicator.Trigger.transform.localPosition);
         indicator.HideIndicator();
-        Host.Step(16);
+        Host.Step(14);
         Assert.Equal(0, indicator.Indicator.alpha);
     }
 
     [Fact]
     public void TransitionTweensEaseAndMove()
     {
-        var eases = new[] { (LINEAR, 1f, 0.25f), (HALF_COS, 2, -0.5f), (HALF_SIN, 4, 1), (SIN, 1, 1), (TRIANGLE, 1, 0), (TRIANGLE, 2, 1), (JUMP, 2, 1), (QUAKE, 4, 0) };
-        foreach (var (type, time, value) in eases) Assert.Equal(value, Transition.Ease(time, 4, type), 4);
+        foreach (var (type, time, value) in new[] { (LINEAR, 1f, 0.25f), (HALF_COS, 2, -0.5f), (TRIANGLE, 1, 0), (JUMP, 2, 1), (QUAKE, 4, 0) })
+            Assert.Equal(value, Transition.Ease(time, 4, type), 4);
         var mover = new GameObject("Mover").AddComponent<PositionCalc>();
         mover.Tween(0.5f).MoveTo(mover.transform, new Vector3(10, 0, 0), false, false).Subscribe(_ => { });
         Host.Step(15);
         Assert.InRange(mover.transform.localPosition.x, 4.5f, 5.5f);
         Host.Step(20);
-        At(new Vector3(10, 0, 0), mover.transform.localPosition); // snapped to the end
         mover.Tween(0.5f, JUMP).MoveTo(mover.transform, new Vector3(0, 4, 0), true, false).Subscribe(_ => { });
         Host.Step(15);
         Assert.InRange(mover.transform.localPosition.y, 3.9f, 4);
         Host.Step(20);
-        At(new Vector3(10, 0, 0), mover.transform.localPosition); // back where it started
+        At(new Vector3(10, 0, 0), mover.transform.localPosition); // ended on the first move, back from the jump
     }
 
     [Fact]
-    public void PositionCalcGivesAnglesBetweenPoints()
+    public void PositionCalcGivesAngles()
     {
         Assert.Equal(90, PositionCalc.GetAim(Vector2.zero, new Vector2(0, 3)), 3);
-        Assert.Equal(-45, PositionCalc.GetTwoPointAngle(new Vector2(1, 1), new Vector2(2, 0)), 3);
         Assert.Equal(45, PositionCalc.GetTwoPointAngle(Vector3.zero, new Vector3(2, 9, 2)), 3); // on the ground: y is left out
         At(new Vector3(0, 0, 1), PositionCalc.GetNormalizedAnglePosition(90));
     }

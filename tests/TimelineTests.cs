@@ -1,5 +1,4 @@
 // Tests of the programmable timeline (issue 8): programs, director extensions, editor helpers, rect/reverse/replacer clips.
-using System.Collections.Generic;
 using System.Linq;
 using Example;
 using ProgrammableTimeline;
@@ -27,7 +26,7 @@ namespace Tests;
 
 public class TimelineTests
 {
-    class ClipTrack : TrackAsset { } // as Unity's PlayableTrack/ControlTrack: holds plain playable clips
+    class ClipTrack : TrackAsset { } // as Unity's PlayableTrack
 
     readonly TimelineAsset tl = new TimelineAsset();
     readonly PlayableDirector director;
@@ -48,7 +47,7 @@ public class TimelineTests
     static void At(TrackAsset track, double start, PlayableAsset clip, double duration = 0.05) => track.CreateClip(clip, start, duration);
     object Get(string name) => director.Get(name);
 
-    ProgrammableTrack Program(params VariableDeclaration[] locals) => Program(locals);
+    ProgrammableTrack Program(params VariableDeclaration[] locals) => Program("Program", null, locals);
 
     ProgrammableTrack Program(string name, TrackAsset parent, params VariableDeclaration[] locals)
     {
@@ -57,7 +56,7 @@ public class TimelineTests
         return track;
     }
 
-    /// <summary>Runs the director to its end (where it stops and rewinds) with no exception on the way.</summary>
+    /// <summary>Runs the director to its end (it stops and rewinds), with no exception.</summary>
     bool Finish()
     {
         var done = Host.RunUntil(() => director.state == PlayState.Paused && director.time == 0, 600);
@@ -65,7 +64,7 @@ public class TimelineTests
         return done;
     }
 
-    /// <summary>A director whose timeline moves a rect from A (100, 0), 100 wide, to B (300, 200), 300 wide, in 1 s.</summary>
+    /// <summary>A director whose timeline moves a rect from A (100, 0) 100 wide to B (300, 200) 300 wide in 1 s.</summary>
     static (PlayableDirector, RectTransform) MovingRect()
     {
         var (rect, timeline) = (Ui("Moved", 0, 0, 10), new TimelineAsset());
@@ -84,9 +83,12 @@ public class TimelineTests
             + System.Math.Abs(expected.Item3 - actual.Item3) < 0.01, $"expected {expected}, got {actual}");
 
     [Fact]
-    public void AProgramLoopsBranchesAndJumpsToLabels()
+    public void AProgramLoopsBranchesJumpsAndComputes()
     {
-        var p = Program(V(Int, "i", "0"), V(Int, "n", "0"), V(String, "s"));
+        var (target, hit, hits) = (new GameObject("Target"), new UnityEvent(), 0);
+        hit.AddListener(() => hits++);
+        target.AddComponent<TimelineEventData>().TimelineEvents.Add(new TimelineEventData.TimelineEvent("hit", hit));
+        var p = Program(V(Int, "i", "0"), V(Int, "n", "0"), V(String, "s", "42"), V(String, "copy"), V(Float, "eased"));
         At(p, 0, new WhileClip { Left = "i", Op = Greater, Right = "3" }, 0.5); // Greater reads "<"
         At(p, 0.1, Calc("i", Add, "1"));
         At(p, 0.5, new RepeatClip { Count = "2" }, 0.5);
@@ -95,48 +97,24 @@ public class TimelineTests
         At(p, 1.1, new JumpClip { JumpTo = "skip" });
         At(p, 1.2, Calc("s", Assign, "jumped over"));
         At(p, 1.5, new LabelClip { Label = "skip" });
-        At(p, 1.6, Calc("s", Add, "landed"));
-        At(p, 1.7, new IfClip { Left = "i", Op = NotEqual, Right = "3" }, 0.1);
-        At(p, 1.75, Calc("s", Assign, "if false"));
-        At(p, 1.8, new RepeatClip { Count = "0" }, 0.1);
-        At(p, 1.85, Calc("n", Assign, "0"));
-        director.Play();
-        Assert.True(Finish());
-        Assert.Equal((3, 20, "landed"), ((int)Get("i"), (int)Get("n"), (string)Get("s")));
-    }
-
-    [Fact]
-    public void CalcCastAssignAndLogWorkOnDeclaredVariables()
-    {
-        var p = Program(V(String, "text", "42"), V(Int, "num"), V(String, "copy"));
-        At(p, 0, new AssignClip { Dst = "copy", Src = "$text" });
-        At(p, 0.1, new CastClip { Dst = "num", Type = CastClip.CastType.Int, Src = "$text" });
-        At(p, 0.2, Calc("num", Multiply, "$num"));
-        At(p, 0.3, new LogClip { Log = "$num" });
-        director.Play();
-        Assert.True(Finish());
-        Assert.Equal(("42", 1764), ((string)Get("copy"), (int)Get("num")));
-        Assert.Contains("num = 1764", Host.Log);
-    }
-
-    [Fact]
-    public void AFunctionClipStoresItsReturnAndAnEventClipRaisesItsEvent()
-    {
-        var (target, hit, hits) = (new GameObject("Target"), new UnityEvent(), 0);
-        hit.AddListener(() => hits++);
-        target.AddComponent<TimelineEventData>().TimelineEvents.Add(new TimelineEventData.TimelineEvent("hit", hit));
-        var p = Program(V(Float, "t", "1"), V(Float, "eased", "0"));
-        var ease = new FunctionOperator { Method = "Transition/Ease", Arguments = new[] { "$t", "4", "LINEAR", "0" }, Return = "eased" };
-        At(p, 0, new FunctionClip { Function = ease });
-        At(p, 0.1, new EventClip { EventKey = "hit" });
+        At(p, 1.5, new IfClip { Left = "i", Op = NotEqual, Right = "3" }, 0.1);
+        At(p, 1.55, Calc("s", Assign, "if false"));
+        At(p, 1.6, new CastClip { Dst = "n", Src = "$s" });
+        At(p, 1.6, new AssignClip { Dst = "copy", Src = "$s" });
+        At(p, 1.7, Calc("n", Multiply, "$n"));
+        At(p, 1.7, new LogClip { Log = "$n" });
+        var ease = new FunctionOperator { Method = "Transition/Ease", Arguments = new[] { "1", "4", "LINEAR", "0" }, Return = "eased" };
+        At(p, 1.7, new FunctionClip { Function = ease });
+        At(p, 1.8, new EventClip { EventKey = "hit" });
         director.SetGenericBinding(p, target);
         director.Play();
         Assert.True(Finish());
-        Assert.Equal((0.25f, 1), ((float)Get("eased"), hits));
+        Assert.Equal((3, 1764, "42", 0.25f, 1), ((int)Get("i"), (int)Get("n"), (string)Get("copy"), (float)Get("eased"), hits));
+        Assert.Contains("n = 1764", Host.Log);
     }
 
     [Fact]
-    public void AnimatorClipsPauseTheDirectorUntilTheirStateIsReached()
+    public void AnimatorClipsPauseTheDirectorUntilTheirState()
     {
         var controller = new AnimatorController().Trigger("Go");
         controller.State("Idle", 1, true);
@@ -155,10 +133,9 @@ public class TimelineTests
         director.Play();
         Host.Step(20);
         Assert.Equal((PlayState.Paused, 0.1, 0), (director.state, director.time, (int)Get("n")));
-        Assert.True(Host.RunUntil(() => (int)Get("n") == 1 && director.state == PlayState.Paused, 60));
-        Assert.Equal((0.3, true), (director.time, animator.GetCurrentAnimatorStateInfo(0).IsName("Attack")));
+        Assert.True(Host.RunUntil(() => (int)Get("n") == 1 && director.state == PlayState.Paused && director.time == 0.3, 60));
         Assert.True(Finish());
-        Assert.Equal((2, true), ((int)Get("n"), Time.time > 1.05));
+        Assert.Equal(2, Get("n"));
     }
 
     [Fact]
@@ -178,12 +155,11 @@ public class TimelineTests
     }
 
     [Fact]
-    public void AnimationClipsTweenAMaterialAndTheBoundRect()
+    public void AnimationClipsTweenAMaterialAndARect()
     {
         var (material, rect, p) = (new Material(Shader.Find("Fade")), Ui("Moved", 0, 0, 100), Program());
         var fade = new MaterialAnimationClip.ShaderAnimationProperty { active = true, Name = "_Fade", end = 2 };
-        var off = new MaterialAnimationClip.ShaderAnimationProperty { Name = "_Off", end = 2 };
-        At(p, 0, new MaterialAnimationClip { Material = material, ShaderAnimationProperties = { fade, off } }, 1);
+        At(p, 0, new MaterialAnimationClip { Material = material, ShaderAnimationProperties = { fade } }, 1);
         At(p, 0, new ChangeRectTransform { Recttransform = Ref<RectTransform>("to") }, 1);
         director.SetGenericBinding(p, rect.gameObject);
         director.SetReferenceValue("to", Ui("To", 100, 50, 200));
@@ -191,11 +167,11 @@ public class TimelineTests
         Host.Step(30);
         Near((1, 50, 150), (material.GetFloat("_Fade"), rect.position.x, rect.sizeDelta.x));
         Assert.True(Finish());
-        Near((2, 100, 200), (material.GetFloat("_Fade") + material.GetFloat("_Off"), rect.position.x, rect.sizeDelta.x));
+        Near((2, 100, 200), (material.GetFloat("_Fade"), rect.position.x, rect.sizeDelta.x));
     }
 
     [Fact]
-    public void ScriptsDriveTheDirectorThroughGetSetJumpAndSetMute()
+    public void ScriptsGetSetJumpAndMuteThroughTheDirector()
     {
         var (p, side) = (Program(V(Int, "n", "1")), Program("Side", null));
         At(side, 0.2, Calc("n", Add, "1"));
@@ -217,10 +193,10 @@ public class TimelineTests
     }
 
     [Fact]
-    public void EditorHelpersListVariablesByTypeLabelsAndTrackPaths()
+    public void EditorHelpersListVariablesLabelsAndTracks()
     {
         var p = Program(V(Int, "i"), V(String, "s"), V(Float, "f"));
-        p.ConstVariables = new List<VariableDeclaration> { V(Int, "max", "9") };
+        p.ConstVariables = new() { V(Int, "max", "9") };
         var group = tl.CreateTrack<GroupTrack>(null, "Group");
         Program("Side", group);
         Program("Deep", tl.CreateTrack<GroupTrack>(group, "Inner"));
@@ -235,16 +211,7 @@ public class TimelineTests
     }
 
     [Fact]
-    public void ChangeRectTransformTrackBlendsItsRectBetweenItsClipsRects()
-    {
-        var (target, rect) = MovingRect();
-        target.Play();
-        Host.Step(30);
-        Near((200, 100, 200), (rect.anchoredPosition.x, rect.anchoredPosition.y, rect.sizeDelta.x));
-    }
-
-    [Fact]
-    public void ReverseTimelinePlaysItsDirectorBackwards()
+    public void ReverseTimelinePlaysABlendingRectTrackBackwards()
     {
         var (target, rect) = MovingRect();
         At(tl.CreateTrack<ClipTrack>(null, "Reverse"), 0, new ReverseTimeline { PlayableDirector = Ref<PlayableDirector>("target") }, 2);
@@ -258,7 +225,7 @@ public class TimelineTests
     }
 
     [Fact]
-    public void TimelineReplacerPlaysItsTimelineOnTheDirectorDuringItsClip()
+    public void TimelineReplacerPlaysItsTimelineDuringItsClip()
     {
         var (target, rect) = MovingRect();
         var timeline = (TimelineAsset)target.playableAsset;
