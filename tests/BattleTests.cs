@@ -234,7 +234,8 @@ namespace Tests
             Host.FrameDelta = 0.5f;
             try
             {
-                Assert.True(World.Until(() => battle.Timeup.gameObject.activeSelf, 400));
+                // QuestFailed waits 100 ms of real time (Task.Delay) after the fade: give it frames enough.
+                Assert.True(World.Until(() => battle.Timeup.gameObject.activeSelf, 1500));
             }
             finally
             {

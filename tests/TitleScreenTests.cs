@@ -144,5 +144,25 @@ namespace Tests
             Assert.True(PlayerPrefs.HasKey("BGMVolume"));
             World.NoErrors();
         }
+    
+        [Fact]
+        public void HelpPagesThroughItsPicturesAndClosesOnTheLastPage()
+        {
+            World.Start("QuestSelect");
+            Assert.True(World.Until(() => Player.Find("QuestHelpButton") != null));
+            World.Click("QuestHelpButton");
+            var help = Object.FindObjectOfType<Scenes.Help.HelpController>();
+            World.Click("HelpScreenButton");
+            World.Click("HelpScreenButton");
+            Assert.Equal(("HelpPage3", 3), (help.HelpImage.sprite.name, help.PageIndex.num));
+            Assert.False(help.BackButton.gameObject.activeSelf);
+            World.Click("HelpScreenButton");
+            Assert.False(help.gameObject.activeSelf);
+            // Opening again starts from the first page.
+            World.Click("QuestHelpButton");
+            Assert.Equal(1, help.PageIndex.num);
+            Assert.True(help.BackButton.gameObject.activeSelf);
+            World.NoErrors();
+        }
     }
 }
