@@ -46,6 +46,10 @@ public class EffectTests
         var message = GameScene.Instance.CreateMessageBox("Saved.", null, () => closed++);
         World.Click("CloseButton");
         Assert.True((message.Title, closed, message.gameObject.activeSelf, message == null) == (null, 1, false, false));
+        // A box still open when the loading screen comes up is closed and removed.
+        var open = GameScene.Instance.CreateDialogBox("Left open", "", new DialogBox.ButtonAction[0]);
+        var change = Core.GameManager.ChangeScene("Top", null, Core.GameManager.LoadingType.Normal);
+        Assert.True(World.Until(() => change.IsCompleted) && open == null);
         World.NoErrors();
     }
 
