@@ -15,13 +15,6 @@ namespace Tests
 {
     public class SceneFlowTests
     {
-        static void Run(Func<Task> change)
-        {
-            var task = change();
-            Assert.True(World.Until(() => task.IsCompleted), "the scene change did not end");
-            if (task.IsFaulted) throw task.Exception;
-        }
-
         static bool Loaded(string name) => SceneManager.GetSceneByName(name).isLoaded;
 
         [Fact]
@@ -78,17 +71,17 @@ namespace Tests
         {
             World.Start("Top");
             GameManager.CurrentState.Data.Set("From", "Top");
-            Run(() => GameManager.NextScene("Option", new SceneData()));
+            World.Run(() => GameManager.NextScene("Option", new SceneData()));
             Assert.Equal("Option", GameManager.CurrentState.Name);
-            Run(() => GameManager.BackScene("Back=yes&Count=2"));
+            World.Run(() => GameManager.BackScene("Back=yes&Count=2"));
             Assert.Equal("Top", GameManager.CurrentState.Name);
             Assert.Equal("Top", GameManager.CurrentState.Data.GetString("From"));
             Assert.Equal("yes", GameManager.CurrentState.Data.GetString("Back"));
             Assert.Equal(2, GameManager.CurrentState.Data.GetInt("Count"));
 
             // Nothing saved any more: back goes to the home scene.
-            Run(() => GameManager.ChangeScene("Option"));
-            Run(() => GameManager.BackScene());
+            World.Run(() => GameManager.ChangeScene("Option"));
+            World.Run(() => GameManager.BackScene());
             Assert.Equal("Top", GameManager.CurrentState.Name);
             World.NoErrors();
         }
@@ -100,7 +93,7 @@ namespace Tests
             var state = GameManager.CurrentState;
             state.Data.Set("Kept", 1);
             var before = UnityEngine.Object.FindObjectOfType<HomeController>();
-            Run(GameManager.ReloadScene);
+            World.Run(GameManager.ReloadScene);
             var after = UnityEngine.Object.FindObjectOfType<HomeController>();
             Assert.NotSame(before, after);
             Assert.True(before == null);
@@ -115,7 +108,7 @@ namespace Tests
         {
             World.Start("QuestJunbi");
             var junbi = UnityEngine.Object.FindObjectOfType<QuestJunbiController>();
-            Run(() => GameManager.ChangeScene("QuestJunbi", new SceneData { { "QuestNumber", 1 } }));
+            World.Run(() => GameManager.ChangeScene("QuestJunbi", new SceneData { { "QuestNumber", 1 } }));
             Assert.Same(junbi, UnityEngine.Object.FindObjectOfType<QuestJunbiController>());
             Assert.Equal(1, junbi.SelectedQuestNumber);
             Assert.Equal(1, GameManager.CurrentState.Data.GetInt("QuestNumber"));
@@ -127,11 +120,11 @@ namespace Tests
         {
             World.Start("Top");
             var state = GameManager.CurrentState;
-            Run(() => GameManager.ChangeScene("Nowhere", new SceneData()));
+            World.Run(() => GameManager.ChangeScene("Nowhere", new SceneData()));
             Assert.Same(state, GameManager.CurrentState);
             Assert.Contains(Host.Log, line => line.Contains("'Nowhere' scene is not included in the build settings"));
             // The refused change left nothing pending: the next one goes through.
-            Run(() => GameManager.ChangeScene("Option"));
+            World.Run(() => GameManager.ChangeScene("Option"));
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<OptionController>());
         }
 

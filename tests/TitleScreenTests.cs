@@ -42,16 +42,10 @@ namespace Tests
             Assert.Equal("Option", GameManager.CurrentState.Name);
             Host.Step(30);
             var time = source.time;
-            Run(() => GameManager.BackScene());
+            World.Run(() => GameManager.BackScene());
             Assert.Equal("Top", GameManager.CurrentState.Name);
             Assert.Equal("MyRoom", Music);
             Assert.True(source.time > time, "the music restarted");
-        }
-
-        static void Run(System.Func<System.Threading.Tasks.Task> change)
-        {
-            var task = change();
-            Assert.True(World.Until(() => task.IsCompleted));
         }
 
         [Theory]

@@ -36,6 +36,14 @@ namespace Tests
 
         public static bool Until(Func<bool> condition, int frames = 3000) => Host.RunUntil(condition, frames);
 
+        /// <summary>Runs a scene change (or any game task) to its end.</summary>
+        public static void Run(Func<System.Threading.Tasks.Task> change)
+        {
+            var task = change();
+            Assert.True(Until(() => task.IsCompleted), "the scene change did not end");
+            if (task.IsFaulted) throw task.Exception;
+        }
+
         public static T Find<T>(string name) where T : Component => Player.Find(name)?.GetComponent<T>();
 
         public static void Click(string name)

@@ -185,7 +185,7 @@ namespace UnityEngine
             var multiplier = m_Current.SpeedParameter != null ? Get(m_Current.SpeedParameter) : 1f;
             m_Time += dt * speed * m_Current.Speed * multiplier / Mathf.Max(m_Current.Length, 1e-4f);
             foreach (var b in m_Current.Behaviours.ToArray())
-                try { b.OnStateUpdate(this, Info(m_Current), 0); } catch (Exception e) { Engine.Report(e); }
+                Engine.Guard(() => b.OnStateUpdate(this, Info(m_Current), 0));
             for (var i = 0; i < 8 && m_Current != null; i++)
             {
                 var tr = FindTransition(c, prev);
@@ -231,14 +231,14 @@ namespace UnityEngine
             {
                 var old = m_Current;
                 foreach (var b in old.Behaviours.ToArray())
-                    try { b.OnStateExit(this, Info(old), 0); } catch (Exception e) { Engine.Report(e); }
+                    Engine.Guard(() => b.OnStateExit(this, Info(old), 0));
             }
             m_Current = s;
             m_Time = normalizedTime;
             foreach (var b in s.Behaviours.ToArray())
-                try { b.OnStateEnter(this, Info(s), 0); } catch (Exception e) { Engine.Report(e); }
+                Engine.Guard(() => b.OnStateEnter(this, Info(s), 0));
             foreach (var name in s.Events.ToArray())
-                try { gameObject.SendMessage(name, null, SendMessageOptions.DontRequireReceiver); } catch (Exception e) { Engine.Report(e); }
+                Engine.Guard(() => gameObject.SendMessage(name, null, SendMessageOptions.DontRequireReceiver));
         }
     }
 

@@ -204,7 +204,7 @@ namespace UnityEngine
             catch (Exception e) { Report(e); }
         }
 
-        static void Guard(Action a)
+        internal static void Guard(Action a)
         {
             try { a(); }
             catch (Exception e) { Report(e); }

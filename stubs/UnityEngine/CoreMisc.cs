@@ -194,17 +194,12 @@ namespace UnityEngine
 
         internal void Finish()
         {
-            try { m_Work?.Invoke(); }
-            catch (Exception e) { Engine.Report(e); }
+            if (m_Work != null) Engine.Guard(m_Work);
             isDone = true;
             var handlers = m_Completed;
             m_Completed = null;
             if (handlers == null) return;
-            foreach (Action<AsyncOperation> handler in handlers.GetInvocationList())
-            {
-                try { handler(this); }
-                catch (Exception e) { Engine.Report(e); }
-            }
+            foreach (Action<AsyncOperation> handler in handlers.GetInvocationList()) Engine.Guard(() => handler(this));
         }
     }
 

@@ -50,8 +50,7 @@ namespace UnityEngine.EventSystems
             {
                 if (!(c is T handler) || !Usable(c)) continue;
                 any = true;
-                try { functor(handler, eventData); }
-                catch (Exception e) { Engine.Report(e); }
+                Engine.Guard(() => functor(handler, eventData));
             }
             return any;
         }

@@ -103,10 +103,10 @@ namespace UnityEngine.Playables
             if (destroyed) return;
             destroyed = true;
             if (started)
-                foreach (var n in nodes.ToArray()) PlayableDirector.Safe(() => n.behaviour?.OnGraphStop(new Playable(n)));
+                foreach (var n in nodes.ToArray()) Engine.Guard(() => n.behaviour?.OnGraphStop(new Playable(n)));
             foreach (var n in nodes.ToArray())
             {
-                PlayableDirector.Safe(() => n.behaviour?.OnPlayableDestroy(new Playable(n)));
+                Engine.Guard(() => n.behaviour?.OnPlayableDestroy(new Playable(n)));
                 n.destroyed = true;
             }
         }
@@ -265,7 +265,7 @@ namespace UnityEngine.Playables
                         {
                             o.active[i] = false;
                             var input = o.mixer.inputs[i];
-                            Safe(() => input?.behaviour?.OnBehaviourPause(new Playable(input), new FrameData()));
+                            Engine.Guard(() => input?.behaviour?.OnBehaviourPause(new Playable(input), new FrameData()));
                         }
                 g.Destroy();
             }
@@ -301,7 +301,7 @@ namespace UnityEngine.Playables
                     catch (Exception e) { Engine.Report(e); }
                 }
             g.started = true;
-            foreach (var n in g.nodes.ToArray()) Safe(() => n.behaviour?.OnGraphStart(new Playable(n)));
+            foreach (var n in g.nodes.ToArray()) Engine.Guard(() => n.behaviour?.OnGraphStart(new Playable(n)));
         }
 
         // Called by the core each frame on active enabled directors: advance time, evaluate every track, stop at the end.
@@ -351,26 +351,20 @@ namespace UnityEngine.Playables
                 if (input != null) input.time = Math.Max(0, Math.Min(time - clip.start, clip.duration));
                 if (on == o.active[i]) continue;
                 o.active[i] = on;
-                if (on) Safe(() => input?.behaviour?.OnBehaviourPlay(new Playable(input), info));
-                else Safe(() => input?.behaviour?.OnBehaviourPause(new Playable(input), info));
+                if (on) Engine.Guard(() => input?.behaviour?.OnBehaviourPlay(new Playable(input), info));
+                else Engine.Guard(() => input?.behaviour?.OnBehaviourPause(new Playable(input), info));
                 if (m_Graph != g) return;
             }
-            Safe(() => mixer.behaviour?.PrepareFrame(new Playable(mixer), info));
+            Engine.Guard(() => mixer.behaviour?.PrepareFrame(new Playable(mixer), info));
             for (int i = 0; i < o.clips.Length; i++)
             {
                 var input = mixer.inputs[i];
                 if (!o.active[i] || input?.behaviour == null) continue;
-                Safe(() => input.behaviour.PrepareFrame(new Playable(input), info));
-                Safe(() => input.behaviour.ProcessFrame(new Playable(input), info, o.binding));
+                Engine.Guard(() => input.behaviour.PrepareFrame(new Playable(input), info));
+                Engine.Guard(() => input.behaviour.ProcessFrame(new Playable(input), info, o.binding));
                 if (m_Graph != g) return;
             }
-            Safe(() => mixer.behaviour?.ProcessFrame(new Playable(mixer), info, o.binding));
-        }
-
-        internal static void Safe(Action a)
-        {
-            try { a(); }
-            catch (Exception e) { Engine.Report(e); }
+            Engine.Guard(() => mixer.behaviour?.ProcessFrame(new Playable(mixer), info, o.binding));
         }
 
         internal override void EngineEnable()

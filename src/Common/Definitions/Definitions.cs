@@ -67,8 +67,8 @@ namespace Common.Definitions
 
         #region skills
         public IDictionary<SkillPanelPosition, Skill> SkillPanel =>
-            Data.SkillPanel.Where(pair => GetSkillFromName(pair.Value) != null)
-                .ToDictionary(pair => pair.Key, pair => GetSkillFromName(pair.Value));
+            Data.SkillPanel.Select(pair => (position: pair.Key, skill: GetSkillFromName(pair.Value)))
+                .Where(pair => pair.skill != null).ToDictionary(pair => pair.position, pair => pair.skill);
 
         public bool isActiveSkill(Skill skill) =>
             Data.SkillStatuss.TryGetValue(skill.Name, out var status) && status == SkillStatus.Active;
