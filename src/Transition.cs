@@ -140,8 +140,8 @@ public static class Transition
 		return observable.Select( ( ease ) =>
 			{				
 				// Maps the overall ease onto one segment, e.g. 4 deltas and ease 0.6 give total 2
-				// and local 0.4. The position becomes from+d0+d1+d2*0.4.
-				int total = Mathf.FloorToInt(ease * (float)deltas.Length);
+				// and local 0.4. The position becomes from+d0+d1+d2*0.4; ease 1 ends the last segment.
+				int total = Mathf.Min(Mathf.FloorToInt(ease * (float)deltas.Length), deltas.Length - 1);
 				var pos = from;
 				for( var i=0; i < total; ++i )
 				{

@@ -202,6 +202,11 @@ public class EffectTests
         Assert.InRange(mover.transform.localPosition.y, 3.9f, 4);
         Host.Step(20);
         At(new Vector3(10, 0, 0), mover.transform.localPosition); // ended on the first move, back from the jump
+        Vector3? end = null; // a zero-length tween sends one ease of 1: the last segment's end
+        Assert.Null(Record.Exception(() => mover.Tween(0).MoveTo(mover.transform, new[] { new Vector3(1, 0, 0), new Vector3(0, 2, 0) }, true)
+            .Subscribe(segment => end = mover.transform.localPosition + new Vector3(0, 0, segment))));
+        At(new Vector3(11, 2, 1), end.Value);
+        At(new Vector3(10, 0, 0), mover.transform.localPosition); // then back
     }
 
     [Fact]

@@ -196,6 +196,7 @@ namespace UnityEngine
         public static float Exp(float p) => (float)Math.Exp(p);
         public static float Sqrt(float f) => (float)Math.Sqrt(f);
         public static float Min(float a, float b) => a < b ? a : b;
+        public static int Min(int a, int b) => a < b ? a : b;
         public static float Max(float a, float b) => a > b ? a : b;
         public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
