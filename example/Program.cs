@@ -92,7 +92,12 @@ namespace Example
                 .Where(b => b.interactable && Visible(b) && b.GetComponent<Graphic>().raycastTarget).Select(b => b.name).Distinct();
             var texts = UnityEngine.Object.FindObjectsOfType<Text>().Where(t => !string.IsNullOrEmpty(t.text) && Visible(t))
                 .Select(t => $"{t.name}={t.text}");
-            var text = $"scene: {scene}\nmusic: {bgm}\nbuttons: {string.Join(", ", buttons)}\nshown: {string.Join(", ", texts)}";
+            var sliders = UnityEngine.Object.FindObjectsOfType<Slider>().Where(Visible).Select(s => $"{s.name}={s.value:F2}");
+            var pictures = UnityEngine.Object.FindObjectsOfType<Image>()
+                .Where(i => i.enabled && i.sprite != null && i.color.a > 0 && i.fillAmount > 0 && i.GetComponent<Button>() == null && Visible(i))
+                .Select(i => $"{i.name}={i.sprite.name}");
+            var text = $"scene: {scene}\nmusic: {bgm}\nbuttons: {string.Join(", ", buttons)}\nshown: {string.Join(", ", texts)}"
+                + $"\nsliders: {string.Join(", ", sliders)}\npictures: {string.Join(", ", pictures)}";
             var player = UnityEngine.Object.FindObjectOfType<MainCharacterController>();
             if (player == null) return text;
             // On the field: where the creatures are from the player, as (right, up) on the screen; the camera looks
@@ -107,7 +112,7 @@ namespace Example
             try
             {
                 var bgm = SoundManager.GetBGM(0);
-                return bgm.IsPlaying && bgm.audioSource.isPlaying ? bgm.BgmState.AudioClip.name : "(none)";
+                return bgm.IsPlaying && bgm.audioSource.isPlaying ? $"{bgm.BgmState.AudioClip.name} (volume {bgm.audioSource.volume:F2})" : "(none)";
             }
             catch (NullReferenceException)
             {

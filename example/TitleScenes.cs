@@ -80,7 +80,7 @@ namespace Example
             var option = root.gameObject.AddComponent<OptionController>();
             Slider SliderOf(string name, float y, UnityEngine.Events.UnityAction changed)
             {
-                var slider = Ui<Slider>(name, root, 683, y, 600, 40);
+                var slider = Image(name, root, 683, y, 600, 40, null, true).gameObject.AddComponent<Slider>();
                 slider.onValueChanged.AddPersistentListener(changed);
                 return slider;
             }

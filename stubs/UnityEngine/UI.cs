@@ -76,7 +76,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    public class Slider : Selectable, IPointerDownHandler, IDragHandler
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
@@ -94,6 +94,17 @@ namespace UnityEngine.UI
             if (v == m_Value) return;
             m_Value = v;
             onValueChanged.Invoke(v);
+        }
+
+        // Follows the pointer: a press or a drag sets the value from where along the slider's width it is.
+        public virtual void OnPointerDown(PointerEventData eventData) => Follow(eventData);
+        public virtual void OnDrag(PointerEventData eventData) => Follow(eventData);
+
+        void Follow(PointerEventData eventData)
+        {
+            if (!isActiveAndEnabled || !interactable || !(transform is RectTransform rt)) return;
+            var r = rt.ScreenRect;
+            Set(Mathf.Lerp(m_MinValue, m_MaxValue, (eventData.position.x - r.x) / r.width));
         }
     }
 
