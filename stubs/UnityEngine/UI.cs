@@ -104,7 +104,7 @@ namespace UnityEngine.UI
         {
             if (!isActiveAndEnabled || !interactable || !(transform is RectTransform rt)) return;
             var r = rt.ScreenRect;
-            Set(Mathf.Lerp(m_MinValue, m_MaxValue, (eventData.position.x - r.x) / r.width));
+            Set(Mathf.Lerp(m_MinValue, m_MaxValue, Mathf.InverseLerp(r.xMin, r.xMax, eventData.position.x)));
         }
     }
 
