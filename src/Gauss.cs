@@ -63,5 +63,6 @@ public class Gauss : MonoBehaviour {
 
         //CommandBufferを実行
         Graphics.ExecuteCommandBuffer(cb);
+        cb.Release();
     }
 }

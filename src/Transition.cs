@@ -35,8 +35,8 @@ public static class Transition
 		var ret = time / duration;
 		switch( type )
 		{
-			// Runs from -1 at the start to 0 at the end, e.g. ratio 0.5 gives -0.5.
-			case EaseType.HALF_COS:		ret = -(Mathf.Cos(Mathf.PI * ret) + 1) / 2; break;
+			// Runs from 0 at the start to 1 at the end, e.g. ratio 0.5 gives 0.5.
+			case EaseType.HALF_COS:		ret = -(Mathf.Cos(Mathf.PI * ret) - 1) / 2; break;
 			case EaseType.HALF_SIN:		ret = Mathf.Sin(Mathf.PI * ret / 2); break;
 			case EaseType.SIN:			ret = Mathf.Sin(2 * Mathf.PI * ret); break;
 			// Peaks at the midpoint: ratio 0 gives -1, 0.5 gives 1, and 1 gives -1 again.

@@ -134,6 +134,7 @@ public class EffectTests
         Host.Step(1);
         Assert.NotSame(first, renderer.RawImage.texture);
         Assert.Same(renderer.RawImage.texture, renderer.Camera.targetTexture);
+        Assert.True(first == null, "the old texture is destroyed");
     }
 
     [Fact]
@@ -190,7 +191,7 @@ public class EffectTests
     [Fact]
     public void TransitionTweensEaseAndMove()
     {
-        foreach (var (type, time, value) in new[] { (LINEAR, 1f, 0.25f), (HALF_COS, 2, -0.5f), (TRIANGLE, 1, 0), (JUMP, 2, 1), (QUAKE, 4, 0) })
+        foreach (var (type, time, value) in new[] { (LINEAR, 1f, 0.25f), (HALF_COS, 2, 0.5f), (TRIANGLE, 1, 0), (JUMP, 2, 1), (QUAKE, 4, 0) })
             Assert.Equal(value, Transition.Ease(time, 4, type), 4);
         var mover = new GameObject("Mover").AddComponent<PositionCalc>();
         mover.Tween(0.5f).MoveTo(mover.transform, new Vector3(10, 0, 0), false, false).Subscribe(_ => { });

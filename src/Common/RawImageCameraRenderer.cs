@@ -26,7 +26,10 @@ namespace Common
         public void Setting()
         {
             if (_renderTexture != null)
+            {
                 _renderTexture.Release();
+                Destroy(_renderTexture);
+            }
             _renderTexture = new RenderTexture(1366, 768, 24)
             {
                 name = RawImage.name,

@@ -225,6 +225,7 @@ namespace UnityEngine.Rendering
         public void Blit(Texture source, RenderTargetIdentifier dest, Material mat, int pass) =>
             Blit((RenderTargetIdentifier)source, dest, mat, pass);
 
-        public void Dispose() { }
+        public void Release() => Commands.Clear();
+        public void Dispose() => Release();
     }
 }

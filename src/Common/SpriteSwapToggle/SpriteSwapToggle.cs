@@ -17,8 +17,9 @@ namespace Common.SpriteSwapToggle
 
         public Image Image => _image ? _image : _image = GetComponent<Image>();
 
-        private void Awake()
+        protected override void Awake()
         {
+            base.Awake();
             // Subscribing to onValueChanged keeps the image in step with isOn on every toggle
             // change.
             onValueChanged.AddListener(ChangeToggle);

@@ -31,9 +31,9 @@ namespace Scenes.Menu
         public static MenuController Instance;
 
         /// <summary>
-        /// Instance is set in the constructor, so the last constructed menu wins.
+        /// Instance is set when the menu wakes, so the last live menu wins.
         /// </summary>
-        public MenuController()
+        private void Awake()
         {
             Instance = this;
         }
@@ -58,8 +58,8 @@ namespace Scenes.Menu
 
         public void ShowGauss()
         {
-            // Each tween step adds f * 8, the value is cut to 0 or 1, and Resolution ends up 0 or
-            // 10.
+            // Each tween step adds f * 8, the value is clamped to 0..1, and Resolution follows it
+            // up to 10.
             float intencity = 0;
 
             Transition.Tween(this, 0.3f, Transition.EaseType.LINEAR, 0).Subscribe(f =>
@@ -70,9 +70,9 @@ namespace Scenes.Menu
                 // of the game until something else restores it.
                 Time.timeScale = 0;
 
-                intencity = (int)Mathf.Clamp01(intencity);
+                intencity = Mathf.Clamp01(intencity);
 
-                Gauss.Resolution = (int)intencity * 10;
+                Gauss.Resolution = (int)(intencity * 10);
             }, () =>
             {
                 Debug.Log("Gauss");

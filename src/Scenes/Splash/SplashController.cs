@@ -23,14 +23,14 @@ namespace Scenes.Splash
 
         /// <summary>
         /// The menu is hidden during the splash; if the menu controller does not exist yet, the
-        /// exception is only logged and Instance stays unset.
+        /// exception is only logged, and Instance is already set.
         /// </summary>
         public override async System.Threading.Tasks.Task InitializeAsync()
         {
             try
             {
-                Scenes.Menu.MenuController.Instance.SetEnable(false);
                 Instance = this;
+                Scenes.Menu.MenuController.Instance.SetEnable(false);
             }
             catch (NullReferenceException e)
             {

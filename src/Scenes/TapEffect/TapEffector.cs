@@ -77,7 +77,13 @@ namespace Scenes.TapEffect
         void InitRenderTexture()
         {
             _rawImage.color = new Color(1f, 1f, 1f, 0f);
-            // Sized to the screen; Update rebuilds it when the screen size changes.
+            // Sized to the screen; Update rebuilds it when the screen size changes, and the old one
+            // is released.
+            if (_renderTexture != null)
+            {
+                _renderTexture.Release();
+                Destroy(_renderTexture);
+            }
             _renderTexture = new RenderTexture(Screen.width, Screen.height, 24, RenderTextureFormat.ARGB32);
             TargetCamera.targetTexture = _renderTexture;
             
