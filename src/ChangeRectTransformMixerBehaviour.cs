@@ -50,7 +50,7 @@ public class ChangeRectTransformMixerBehaviour : PlayableBehaviour
             if (input.endLocation == null)
                 continue;
 
-            else if (input.startLocation != null && input.startingPosition != null)
+            else if (input.startingPosition != null || !m_FirstFrameHappened)
             {
 
                 float inputWeight = playable.GetInputWeight(i);

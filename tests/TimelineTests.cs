@@ -149,9 +149,11 @@ public class TimelineTests
         At(main, 0.3, new MuteClip { Left = "-", Target = "Group/Side", UnMute = true });
         At(side, 0.4, Calc("n", Add, "10"));
         At(main, 0.5, new MuteClip { Left = "n", Op = Equal, Right = "0", Target = "Group" });
+        At(side, 0.6, new MuteClip { Left = "-" }); // no target: mutes its own track
+        At(side, 0.7, Calc("n", Add, "100"));
         director.Play();
         Assert.True(Finish());
-        Assert.Equal((10, false, false), ((int)Get("n"), side.muted, group.muted));
+        Assert.Equal((10, true, false), ((int)Get("n"), side.muted, group.muted));
     }
 
     [Fact]
@@ -163,11 +165,16 @@ public class TimelineTests
         At(p, 0, new ChangeRectTransform { Recttransform = Ref<RectTransform>("to") }, 1);
         director.SetGenericBinding(p, rect.gameObject);
         director.SetReferenceValue("to", Ui("To", 100, 50, 200));
+        var (slid, track) = (Ui("Slid", 0, 0, 10), tl.CreateTrack<ChangeRectTransformTrack>(null, "Rect"));
+        At(track, 0, new ChangeRectTransformClip { endLocation = Ref<RectTransform>("end") }, 1); // no start: from where it is
+        director.SetGenericBinding(track, slid);
+        director.SetReferenceValue("end", Ui("End", 300, 200, 300));
         director.Play();
         Host.Step(30);
         Near((1, 50, 150), (material.GetFloat("_Fade"), rect.position.x, rect.sizeDelta.x));
         Assert.True(Finish());
         Near((2, 100, 200), (material.GetFloat("_Fade"), rect.position.x, rect.sizeDelta.x));
+        Near((300, 200, 300), (slid.anchoredPosition.x, slid.anchoredPosition.y, slid.sizeDelta.x));
     }
 
     [Fact]
@@ -195,7 +202,7 @@ public class TimelineTests
     [Fact]
     public void EditorHelpersListVariablesLabelsAndTracks()
     {
-        var p = Program(V(Int, "i"), V(String, "s"), V(Float, "f"));
+        var p = Program(V(Int, "i"), V(String, "s"), V(Float, "f"), V(VariableType.Object, "o"));
         p.ConstVariables = new() { V(Int, "max", "9") };
         var group = tl.CreateTrack<GroupTrack>(null, "Group");
         Program("Side", group);
@@ -205,6 +212,7 @@ public class TimelineTests
         var context = ProgrammableTrack.GetContext(director);
         Assert.Equal(new[] { "-", "i", "max" }, context.GetVariableNames(typeof(int), true));
         Assert.Equal(new[] { "-", "s", "f" }, context.GetVariableNames(new[] { typeof(string), typeof(float) }, false));
+        Assert.Null(context.GetType("o")); // declared, nothing assigned yet
         Assert.Equal(new[] { "-", "loop" }, new LabelAttribute().GetLabels(context));
         Assert.Equal(new[] { "-", "Program", "Group/*", "Group/Side", "Group/Inner/*", "Group/Inner/Deep" },
             new TrackAttribute().GetTrackGroupPaths(context));

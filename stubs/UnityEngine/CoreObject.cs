@@ -128,6 +128,11 @@ namespace UnityEngine
         {
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (GetComponent(req.m_Type0) == null && !req.m_Type0.IsAbstract) AddComponent(req.m_Type0);
+            if (type.IsAbstract || type == typeof(MonoBehaviour))
+            {
+                Debug.LogError($"Can't add component '{type.Name}': it is not a script class.");
+                return null;
+            }
             if (type == typeof(RectTransform))
             {
                 if (m_Transform is RectTransform r) return r;

@@ -296,7 +296,8 @@ namespace ProgrammableTimeline.Core.Program {
         }
 
         public T Get<T>(string name) {
-            return (T) Get(name, typeof(T));
+            var obj = Get(name, typeof(T));
+            return obj != null ? (T) obj : default;
         }
 
         /// <summary>
@@ -340,7 +341,7 @@ namespace ProgrammableTimeline.Core.Program {
                     || local.Type == VariableType.Double && types.Contains(typeof(double))
                     || local.Type == VariableType.String && types.Contains(typeof(string))
                     || local.Type == VariableType.Bool && types.Contains(typeof(bool))
-                    || types.Any(t => t.IsSubclassOf(typeof(Object)))
+                    || local.Type == VariableType.Object && types.Any(t => t.IsSubclassOf(typeof(Object)))
                 ) {
                     names.Add(local.Name);
                 }
@@ -359,7 +360,7 @@ namespace ProgrammableTimeline.Core.Program {
                         || c.Type == VariableType.Double && types.Contains(typeof(double))
                         || c.Type == VariableType.String && types.Contains(typeof(string))
                         || c.Type == VariableType.Bool && types.Contains(typeof(bool))
-                        || types.Any(t => t.IsSubclassOf(typeof(Object)))
+                        || c.Type == VariableType.Object && types.Any(t => t.IsSubclassOf(typeof(Object)))
                     ) {
                         names.Add(c.Name);
                     }
@@ -407,8 +408,8 @@ namespace ProgrammableTimeline.Core.Program {
                 return null;
             }
 
-            // Throws if the variable currently holds null.
-            return Convert(value, Variables[name].GetType());
+            // A variable still holding null has no type to convert to, so it gives null.
+            return Variables[name] == null ? null : Convert(value, Variables[name].GetType());
         }
 
         public Type GetType(string name) {
@@ -417,7 +418,7 @@ namespace ProgrammableTimeline.Core.Program {
                 return null;
             }
 
-            return Variables[name].GetType();
+            return Variables[name]?.GetType();
         }
 
         public bool ExistLabel(string label) {
@@ -427,7 +428,7 @@ namespace ProgrammableTimeline.Core.Program {
         public double GetTime(string label) {
             if (!ExistLabel(label)) {
                 Debug.LogWarning("This label is not defined. (" + label + ")");
-                // -1 signals a missing label; Jump then moves to time -1 rather than stopping.
+                // -1 signals a missing label; Jump then does nothing.
                 return -1;
             }
 
@@ -435,7 +436,10 @@ namespace ProgrammableTimeline.Core.Program {
         }
 
         public void Jump(string label) {
-            Jump(GetTime(label));
+            var time = GetTime(label);
+            if (time >= 0) {
+                Jump(time);
+            }
         }
 
         public void Jump(double time) {

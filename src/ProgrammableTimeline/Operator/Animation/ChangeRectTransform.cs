@@ -25,7 +25,8 @@ namespace ProgrammableTimeline.Operator.Animation
         private Vector3 startScale;
         private Quaternion startRotation;
         /// <summary>
-        /// Process is ignored until Start has captured the starting values.
+        /// Process is ignored until Start has captured the starting values, and while the target
+        /// is not resolved.
         /// </summary>
         private bool initialize = false;
         public AnimationCurve curve = AnimationCurve.Linear(0.0f, 0.0f, 1.0f, 1.0f);
@@ -56,7 +57,7 @@ namespace ProgrammableTimeline.Operator.Animation
         }
         public override void Process(double time)
         {
-            if(!initialize)
+            if(!initialize || !_toRectTransform)
                 return;
             // Time goes through the curve, so with the default linear 0–1 curve, time 0.5 gives
             // halfway between start and target.

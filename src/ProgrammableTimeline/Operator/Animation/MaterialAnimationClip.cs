@@ -36,6 +36,8 @@ namespace ProgrammableTimeline.Operator.Animation
         }
         public override void Process(double time)
         {
+            if (!Material)
+                return;
             foreach(var data in ShaderAnimationProperties)
             {
                 if(data.active == false)

@@ -32,7 +32,7 @@ namespace ProgrammableTimeline.Operator.Animator {
             if (monoBehaviour == null) {
                 // WaitAnimator needs a MonoBehaviour to run on, so one is added when the target
                 // has none.
-                monoBehaviour = _target.AddComponent<MonoBehaviour>();
+                monoBehaviour = _target.AddComponent<GameBehaviour>();
             }
 
             _programContext.PlayableDirector.Pause();

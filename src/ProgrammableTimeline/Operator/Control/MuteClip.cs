@@ -44,9 +44,8 @@ namespace ProgrammableTimeline.Operator.Control
                 }
                 else
                 {
-                    // Here the value is UnMute itself, the reverse of the target branch, so a mute
-                    // clip unmutes its own track.
-                    program.track.muted = UnMute;
+                    // As for targets: a mute clip mutes its own track, an unmute clip unmutes it.
+                    program.track.muted = !UnMute;
                 }
             }
             return true;
