@@ -166,6 +166,10 @@ namespace Tests
             Host.Step(3);
             Assert.Equal(new[] { "Kuro", "Mofu", "Pyon" }, Shown(repeater));
 
+            DataBinding.Set("Cards", Cards("Dee", "Ann", "Cy", "Bob")); // longer, with the same keys
+            Host.Step(3);
+            Assert.Equal(new[] { "Ann", "Bob", "Cy", "Dee" }, Shown(repeater));
+
             DataBinding.Set("Cards", Cards("Zed"));
             repeater.Reset();
             Host.Step(3);

@@ -34,6 +34,22 @@ namespace Tests
             Assert.False(fade.IsCompleted || again.IsCompleted);
             Assert.True(World.Until(() => fade.IsCompleted && again.IsCompleted, 40));
             Assert.False(bgm.IsPlaying || bgm.audioSource.isPlaying);
+
+            // A fade cut short by Stop leaves the next track alone.
+            SoundManager.PlayBGM(clip, 1);
+            SoundManager.FadeoutBGM(1, 0.5f);
+            Host.Step(10);
+            bgm.Stop();
+            SoundManager.PlayBGM(clip, 1);
+            Host.Step(30);
+            Assert.True(bgm.IsPlaying && bgm.audioSource.isPlaying);
+            Assert.Equal(UserSettingsManager.Instance.BGMVolume, bgm.audioSource.volume);
+
+            // A loaded state stays the caller's: a stop doesn't clear it.
+            var saved = new BGMController.BGMState { AudioClip = clip };
+            bgm.LoadSoundState(saved);
+            bgm.Stop();
+            Assert.Same(clip, saved.AudioClip);
             World.NoErrors();
         }
 
@@ -52,6 +68,11 @@ namespace Tests
             Assert.False(first.IsCompleted);
             Assert.True(World.Until(() => first.IsCompleted, 20));
             Assert.False(Desk.SEChannels[0].audioSource.isPlaying);
+
+            // A sound over one still playing on its channel: both awaiting callers go on.
+            var cut = SoundManager.PlaySE(hit, 0);
+            var over = SoundManager.PlaySE(jump, 0);
+            Assert.True(World.Until(() => cut.IsCompleted && over.IsCompleted, 40));
             World.NoErrors();
         }
 

@@ -292,9 +292,9 @@ namespace Core
 
         public static async Task NextScene(string address, SceneData sceneData = null, LoadingType loadingType = LoadingType.Fast)
         {
-            // The current state is pushed even when ChangeScene then rejects the request, leaving
-            // an extra entry on the stack.
-            SaveScene();
+            // The current state is pushed only when ChangeScene will take the request.
+            if (NextState is null && System.Array.IndexOf(AvailableBuildSceneNames, address) >= 0)
+                SaveScene();
             await ChangeScene(address, sceneData, loadingType);
         }
 

@@ -139,7 +139,7 @@ namespace Core
 
         public override string ToString()
         {
-            return _data.ToString();
+            return string.Join("&", _data.Select(pair => pair.Key + "=" + pair.Value));
         }
 
         private readonly Dictionary<string, object> _data = new Dictionary<string, object>();

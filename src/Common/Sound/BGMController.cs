@@ -42,6 +42,11 @@ namespace Common.Sound
         private TaskCompletionSource<int> _finishedTask;
 
         /// <summary>
+        /// Running fade-out, cancelled by Stop.
+        /// </summary>
+        private IDisposable _fadeout;
+
+        /// <summary>
         /// 曲を再生するか
         /// </summary>
         public bool IsPlaying => BgmState.AudioClip != null;
@@ -82,9 +87,16 @@ namespace Common.Sound
                     Pause();
             }
 
-            // The passed state replaces the one built by Play, so its IsLoop, FadeInTime and
-            // StartPos values are kept as given.
-            BgmState = state;
+            // A copy of the passed state replaces the one built by Play, so its IsLoop, FadeInTime
+            // and StartPos values are kept as given and later playback leaves the caller's state.
+            BgmState = new BGMState
+            {
+                AudioClip = state.AudioClip,
+                IsPause = state.IsPause,
+                IsLoop = state.IsLoop,
+                FadeInTime = state.FadeInTime,
+                StartPos = state.StartPos,
+            };
         }
 
         private void Awake()
@@ -153,6 +165,7 @@ namespace Common.Sound
                 _finishedTask = null;
             }
 
+            _fadeout?.Dispose();
             audioSource.Stop();
             BgmState.AudioClip = null;
             BgmState.IsPause = false;
@@ -184,9 +197,9 @@ namespace Common.Sound
 
             FadingOut = true;
             // Stop completes this task too, so an awaiting caller also resumes when the fade is
-            // cut short by Stop.
+            // cut short by Stop, which also ends the fade.
             _finishedTask = new TaskCompletionSource<int>();
-            Transition.Tween(this, duration, Transition.EaseType.LINEAR).Select(ease =>
+            _fadeout = Transition.Tween(this, duration, Transition.EaseType.LINEAR).Select(ease =>
             {
                 // The volume goes linearly from Volume to zero, so with Volume 0.8 it is 0.4
                 // halfway through.

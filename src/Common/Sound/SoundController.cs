@@ -93,16 +93,16 @@ namespace Common.Sound
                 audioSource.volume = Volume;
                 audioSource.Play();
 
-                _finishedTask = new TaskCompletionSource<int>();
+                var finishedTask = _finishedTask = new TaskCompletionSource<int>();
                 // The task completes on the first frame where isPlaying returns false, which is
                 // how the end of the sound is noticed.
                 this.UpdateAsObservable()
                     .TakeWhile(_ => isPlaying())
                     .Subscribe(_ => { }, () =>
                     {
-                        if (_finishedTask != null)
+                        finishedTask.SetResult(0);
+                        if (_finishedTask == finishedTask)
                         {
-                            _finishedTask.SetResult(0);
                             _finishedTask = null;
                         }
                     });
@@ -129,21 +129,21 @@ namespace Common.Sound
 
             isLoaded = false;
 
-            // A new Play replaces the task, so a caller waiting on the previous one is never
-            // released unless its watcher completes it first.
-            _finishedTask = new TaskCompletionSource<int>();
+            // A new Play replaces the task; each watcher completes its own task, so a caller
+            // waiting on the previous one is released when the channel stops playing.
+            var finishedTask = _finishedTask = new TaskCompletionSource<int>();
             this.UpdateAsObservable()
                 .TakeWhile(_ => isPlaying())
                 .Subscribe(_ => { }, () =>
                 {
-                    if (_finishedTask != null)
+                    finishedTask.SetResult(0);
+                    if (_finishedTask == finishedTask)
                     {
-                        _finishedTask.SetResult(0);
                         _finishedTask = null;
                     }
                 });
 
-            return _finishedTask.Task;
+            return finishedTask.Task;
         }
 
         /// <summary>

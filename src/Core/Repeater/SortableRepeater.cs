@@ -73,8 +73,8 @@ namespace Core.Repeater
                 arr = _originalArray;
             }
 
-            // ソートキーに変化がなかった場合はスキップ
-            if (orderBy == _orderBy && orderDirection == _orderDirection && filterBy == _filterBy && _arrayLength >= 0)
+            // ソートキーと配列の長さに変化がなかった場合はスキップ
+            if (orderBy == _orderBy && orderDirection == _orderDirection && filterBy == _filterBy && _arrayLength == arr?.Length)
             {
                 gameObject.SetActive(true);
                 return;
