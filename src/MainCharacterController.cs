@@ -76,12 +76,11 @@ public class MainCharacterController : MonoBehaviour {
     public void SetMoveSpeed(float moveSpeed) {
         MoveSpeed = moveSpeed;
 
-        // The result is always 1 or 4: above 4 clamps to 4, anything else, even 0 or negative,
-        // becomes 1. E.g. 2.5 gives 1.
+        // The speed is kept within 0 to 4: above 4 clamps to 4, below 0 to 0. E.g. 2.5 stays 2.5.
         if (MoveSpeed > 4.0f) {
             MoveSpeed = 4.0f;
-        } else {
-            MoveSpeed = 1.0f;
+        } else if (MoveSpeed < 0.0f) {
+            MoveSpeed = 0.0f;
         }
 
         animator.SetFloat("MoveSpeed", MoveSpeed);

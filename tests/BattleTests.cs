@@ -90,6 +90,7 @@ namespace Tests
                 Host.SetMouse(new Vector2(300, 300 + 10 * i), true);
                 Host.Step();
             }
+            Assert.Equal(2.5f, battle.TargetCharacter.MoveSpeed); // 100 px
             Host.Step(60);
             // Up the screen is away from the camera (-z); the trigger knob leans up from the centre.
             Assert.True(player.position.z < -0.9f && Mathf.Abs(player.position.x) < 0.01f, player.position.ToString());
@@ -102,6 +103,15 @@ namespace Tests
             Host.Step(30);
             Assert.Equal((stopped, 0f), (player.position, indicator.Indicator.alpha));
             Assert.True(In(battle, "Idle"));
+
+            // A finger whose id is past the touch count (an earlier one lifted) steers by its own touch.
+            Host.SetTouches(new Touch { fingerId = 1, position = new Vector2(300, 300) });
+            Host.SetMouse(new Vector2(300, 300), true);
+            Host.Step();
+            Host.SetTouches(new Touch { fingerId = 1, position = new Vector2(380, 300) });
+            Host.SetMouse(new Vector2(300, 310), true);
+            Host.Step();
+            Assert.Equal(2f, battle.TargetCharacter.MoveSpeed);
             World.NoErrors();
         }
 
@@ -170,6 +180,22 @@ namespace Tests
             creatures[1].transform.position = player.position + new Vector3(25, 0, 0);
             Host.Step();
             Assert.InRange(creatures[1].transform.position.x - player.position.x, -15.2f, -14.8f);
+            // Wandering right after that loop heads as far as the creature sees (4) and gets there.
+            var arrived = false;
+            creatures[1].GetComponent<DefaultAI>().Wander(() => arrived = true);
+            Host.Step();
+            Assert.InRange(Vector3.Distance(creatures[1].distination.Value, creatures[1].transform.position), 3.9f, 4f);
+            Assert.True(World.Until(() => arrived, 400));
+            // Wander headings go all around; a turned target keeps its distance from the creature.
+            var ai = creatures[2].GetComponent<DefaultAI>();
+            Assert.Contains(Enumerable.Range(0, 20).Select(_ =>
+            {
+                ai.Wander(() => { });
+                return battle.DistCube.position - creatures[2].transform.position;
+            }), heading => heading.x < 0);
+            creatures[2].distination = creatures[2].transform.position + new Vector3(3, 0, 0);
+            creatures[2].RotateDistination(Mathf.PI / 2);
+            Assert.True(Vector3.Distance(creatures[2].transform.position + new Vector3(0, 0, 3), creatures[2].rotatedDistination.Value) < 0.01f);
             World.NoErrors();
         }
 

@@ -161,7 +161,7 @@ namespace Scenes.Battle
                     dis = new Vector2(WorldScale.x, 0f);
                     break;
                 case LoopPositionType.RightToLeft:
-                    dis = new Vector2(WorldScale.x, 0f);
+                    dis = new Vector2(-WorldScale.x, 0f);
                     break;
             }
         }

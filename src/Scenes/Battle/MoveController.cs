@@ -37,7 +37,7 @@ namespace Scenes.Battle
                 var touchLength = Input.touchCount;
                 // The newest touch is taken as the steering finger.
                 this.moveFingerID = touchs[touchLength - 1].fingerId;
-                tapStartPosLeft = Input.touches[moveFingerID].position;
+                tapStartPosLeft = touchs[touchLength - 1].position;
             }
             else
             {
@@ -52,7 +52,7 @@ namespace Scenes.Battle
         //操作ドラッグ中に向きを更新
         public void OnLeftDrag()
         {
-            var tapEndPos = Input.touchCount > 0 ? (Vector3)Input.touches[moveFingerID].position : Input.mousePosition;
+            var tapEndPos = Input.touchCount > 0 ? (Vector3)System.Array.Find(Input.touches, t => t.fingerId == moveFingerID).position : Input.mousePosition;
             // The offset of 90 turns the screen angle into the character's facing angle.
             float angle = -PositionCalc.GetTwoPointAngle(tapStartPosLeft, (Vector2)tapEndPos) - 90;
             // Drag distance is divided by 200 to give the walk speed.

@@ -52,7 +52,7 @@ namespace Scenes.Battle
             this.ReloadTime -= Time.deltaTime;
             // Fill shrinks from 1 to 0 as the reload time counts down, e.g. 1.5 of 3 seconds left
             // gives 0.5.
-            this.InActiveChipImage.fillAmount = (this.ReloadTime % 60) / this.Skill.reloadTime;
+            this.InActiveChipImage.fillAmount = this.ReloadTime / this.Skill.reloadTime;
         }
     }
 }

@@ -153,11 +153,12 @@ namespace Scenes.Battle.Character
                     // A rotation set by RotateDistination overrides the target for this frame
                     // only.
                     newDistination = rotatedDistination ?? newDistination;
-                    // If the world offset has shifted by more than 0.1 since the move began, the
-                    // target is moved to follow it.
+                    // If the world offset has changed by more than 0.1 since it was last seen, the
+                    // target is moved by the shift just applied to the position, once.
                     if (Math.Abs(initialWPOffset.x - WorldPositionOffset.x) > 0.1f || Math.Abs(initialWPOffset.z - WorldPositionOffset.z) > 0.1f)
                     {
-                        newDistination += initialWPOffset + WorldPositionOffset;
+                        newDistination += WorldPositionOffset;
+                        initialWPOffset = WorldPositionOffset;
                     }
                     this.distination = rotatedDistination ?? newDistination;
                     rotatedDistination = null;
@@ -170,8 +171,8 @@ namespace Scenes.Battle.Character
                     BattleController.Instance.DistCube.position = distination.Value;
                     this.characterController.Move(velocity * Time.deltaTime);
 
-                    // Arrival means being within 0.1 units of the offset target.
-                    if (Vector3.Distance(transform.position, this.distination.Value + WorldPositionOffset) < 0.1f)
+                    // Arrival means being within 0.1 units of the target, which already holds the offset.
+                    if (Vector3.Distance(transform.position, this.distination.Value) < 0.1f)
                     {
                         arrived = true;
                     }
@@ -189,8 +190,8 @@ namespace Scenes.Battle.Character
         /// </summary>
         public void RotateDistination(float rotationOffset)
         {
-            var dist = Vector3.Distance(this.transform.position, this.distination.Value + WorldPositionOffset);
-            var rad = Mathf.Atan2(this.distination.Value.z, distination.Value.x);
+            var dist = Vector3.Distance(this.transform.position, this.distination.Value);
+            var rad = Mathf.Atan2(this.distination.Value.z - this.transform.position.z, distination.Value.x - this.transform.position.x);
             rad += rotationOffset;
             var move = new Vector3(Mathf.Cos(rad), 0, Mathf.Sin(rad));
             this.rotatedDistination = this.transform.position + (move * dist);

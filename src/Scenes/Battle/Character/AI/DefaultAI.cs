@@ -119,7 +119,7 @@ namespace Scenes.Battle.Character.AI
             State = State.Stay;
             // Random offsets are in the range 0 to Visibility on x and z, so the look target is
             // always ahead on the positive axes.
-            var chasePoint = Self.transform.position + new Vector3(Random.value * Visibility, Self.transform.localPosition.y, Random.value * Visibility);
+            var chasePoint = Self.transform.position + new Vector3(Random.value * Visibility, 0, Random.value * Visibility);
             BattleController.Instance.DistCube.position = chasePoint;
             Self.transform.LookAt(chasePoint);
             // Waits between 3 and 6 seconds, then calls next from the completion handler.
@@ -134,13 +134,13 @@ namespace Scenes.Battle.Character.AI
 
             State = State.Wander;
 
-            // The result lies in -0.5 to 0.5 and is passed to Cos and Sin as radians, so the
-            // wander heading spans only about one radian.
-            var direction = ((Random.value * 360) - 180) / 360;
-            // With Visibility 5 the target is always 5 units away horizontally.
-            var chasePoint = Self.transform.position + new Vector3(Mathf.Cos(direction) * Visibility, Self.transform.localPosition.y, Mathf.Sin(direction) * Visibility);
+            // A heading of -180 to 180 degrees, turned into radians for Cos and Sin.
+            var direction = ((Random.value * 360) - 180) * Mathf.Deg2Rad;
+            // With Visibility 5 the target is always 5 units away horizontally, at the same height.
+            var chasePoint = Self.transform.position + new Vector3(Mathf.Cos(direction) * Visibility, 0, Mathf.Sin(direction) * Visibility);
             BattleController.Instance.DistCube.position = chasePoint;
-            Self.GoToDistination(chasePoint + Self.WorldPositionOffset, next, 1, 2);
+            // GoToDistination adds the world offset to field coordinates, so it is taken away here.
+            Self.GoToDistination(chasePoint - Self.WorldPositionOffset, next, 1, 2);
         }
 
         public void Escape(System.Action next)
